@@ -1,0 +1,4 @@
+internal class VersionNumber
+{
+    public const string MajorMinorPrefix = "7.26.";
+}

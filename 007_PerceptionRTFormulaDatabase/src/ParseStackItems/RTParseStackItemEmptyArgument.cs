@@ -1,0 +1,10 @@
+namespace Perception.RTFormulaDatabase.ParseStackItems
+{
+    class RTParseStackItemEmptyArgument : RTParseStackItem
+    {
+        public RTParseStackItemEmptyArgument()
+            :base(null, null, null,null)
+        {
+        }
+    }
+}

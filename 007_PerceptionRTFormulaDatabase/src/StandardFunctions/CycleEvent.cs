@@ -1,0 +1,178 @@
+namespace Perception.RTFormulaDatabase.StandardFunctions
+{
+    using System;
+    using Perception.FormulaDatabase.Support;
+    using Perception.ILO.Engine;
+    using Perception.RTFormulaDatabase.ParseStackItems;
+    using Perception.RTFormulaDatabase.Properties;
+
+    using RTFunctionInputParameterType = Perception.RTFormulaDatabase.Functions.RTFunctionInputParameterType;
+    using RTFunctionOutputParameterType = Perception.RTFormulaDatabase.Functions.RTFunctionOutputParameterType;
+    using IRTFunctionInfo = Perception.RTFormulaDatabase.Functions.IRTFunctionInfo;
+
+    public sealed class RTCycleEventInfo : IRTFunctionInfo
+    {
+        #region IRTFunctionInfo Members
+
+        public String Name
+        {
+            get { return "CycleEvent"; }
+        }
+
+        public String Description
+        {
+            get
+            {
+                return string.Format(Resources.IDSDescriptionCycleEvent,
+                    Environment.NewLine, ParameterNames[1], ParameterNames[2], ParameterNames[3]);
+            }
+        }
+
+        public RTFunctionInputParameterType[] ParameterTypes
+        {
+            get
+            {
+                return new RTFunctionInputParameterType[]
+                    {
+                        RTFunctionInputParameterType.SyncEventInput,
+                        RTFunctionInputParameterType.Scalar,
+                        RTFunctionInputParameterType.Scalar,
+                        RTFunctionInputParameterType.Scalar,
+                        RTFunctionInputParameterType.Scalar
+                    };
+            }
+        }
+        public RTFunctionOutputParameterType ResultValueType
+        {
+            get { return RTFunctionOutputParameterType.Cycles; }
+        }
+
+
+
+        public String[] ParameterDescriptions
+        {
+            get
+            {
+                return new string[]
+                           {
+                               Resources.IDSParamEventBitInput,
+                               Resources.IDSParamCycleDetectNumberOfCycles,
+                               Resources.IDSParamCycleDetectHoldOff,
+                               Resources.IDSParamDirection,
+                               Resources.IDSParamTimeout,
+                           };
+            }
+        }
+
+        public Int32 MinimumParameterCount
+        {
+            get { return 1; }
+        }
+
+        public RTFDBChannelBase CreateRTFunction(
+            IRTFormulaDBWrapper mf,
+            RTFormulaChannel channel,
+            int lineNr,
+            string name,
+            RTParseStackItem[] operands,
+            out ErrorInfo errorInfo)
+        {
+            var chan = (RTFDBChannelBase)null;
+
+            errorInfo = null;
+
+            if (operands == null)
+            {
+                var errorMessage = string.Format(Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT, Name, 1, 0);
+                errorInfo = new ErrorInfo(ErrorStatus.Error, ErrorType.OperandCount, errorMessage);
+            }
+            else if (operands.Length < MinimumParameterCount)
+            {
+                var errorMessage = string.Format(
+                    Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT,
+                    Name,
+                    MinimumParameterCount,
+                    operands.Length);
+                errorInfo = new ErrorInfo(ErrorStatus.Error, ErrorType.OperandCount, errorMessage);
+            }
+            else if (operands.Length > ParameterNames.Length)
+            {
+                var errorMessage = string.Format(
+                    Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT_TOO_MUCH,
+                    Name,
+                    ParameterNames.Length,
+                    operands.Length);
+                errorInfo = new ErrorInfo(ErrorStatus.Error, ErrorType.OperandCount, errorMessage);
+            }
+            else
+            {
+                for (var i = 0; i < operands.Length; i++)
+                {
+                    if (i + 1 <= MinimumParameterCount || operands[i] != null)
+                    {
+                        errorInfo = InputParameterHelper.CheckParameter(operands[i], ParameterTypes[i], ParameterNames[i], Name);
+                        if (errorInfo != null)
+                        {
+                            break;
+                        }
+                    }
+                }
+            }
+
+            if (errorInfo == null)
+            {
+                chan = new RTCycleEvent(mf, channel, operands, this);
+            }
+
+            return chan;
+        }
+
+        #endregion
+
+        #region IIdsFunction Members
+
+        public String Category
+        {
+            get { return Resources.IDSCategoryCycle; }
+        }
+
+        public String Example
+        {
+            get
+            {
+                return string.Format(Resources.IDSExampleCycleEvent, Name);
+            }
+        }
+
+        public String[] ParameterNames
+        {
+            get {
+                return new string[]
+                           {
+                               Resources.IDSParamNameInput1,
+                               Resources.IDSParamNameNumberOfCycles,
+                               Resources.IDSParamNameHoldOffTime,
+                               Resources.IDSParamNameDirection,
+                               Resources.IDSParamNameTimeout
+                           };
+            }
+        }
+
+        #endregion
+    }
+
+    public class RTCycleEvent : RTFunctionBase
+    {
+        internal RTCycleEvent(IRTFormulaDBWrapper mf, RTFormulaChannel channel, RTParseStackItem[] operands, IRTFunctionInfo functionInfo)
+            : base(mf, channel, operands, functionInfo) { }
+
+        #region RTFunctionBase implementation
+
+        protected override CtrlRTFormulaDBOperation Operation
+        {
+            get { return CtrlRTFormulaDBOperation.ctrlRTFormulaDBCycleEvent; }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,24 @@
+using Perception.ILO.Engine;
+using Perception.RTFormulaDatabase.Functions;
+using Perception.RTFormulaDatabase.ParseStackItems;
+
+namespace Perception.RTFormulaDatabase.StandardFunctions
+{
+    public class RTAtan2Function : RTFunctionBase
+    {
+        internal RTAtan2Function(IRTFormulaDBWrapper mf,
+                                  RTFormulaChannel channel,
+                                  RTParseStackItem[] operands, IRTFunctionInfo functionInfo) :
+            base(mf, channel, operands, functionInfo)
+        {
+        }
+
+        protected override CtrlRTFormulaDBOperation Operation
+        {
+            get
+            {
+                return CtrlRTFormulaDBOperation.Atan2;
+            }
+        }
+    }
+}

@@ -1,0 +1,204 @@
+using Perception.Common;
+using Perception.FormulaDatabase.Support;
+using Perception.ILO.Engine;
+using Perception.RTFormulaDatabase.Functions;
+using Perception.RTFormulaDatabase.ParseStackItems;
+using Perception.RTFormulaDatabase.Properties;
+using System;
+
+namespace Perception.RTFormulaDatabase.StandardFunctions
+{
+    /// <summary>
+    /// Real time cycle frequency function info.
+    /// </summary>
+    public sealed class RTCycleFrequencyInfo : IRTFunctionInfo
+    {
+        #region IRTFunctionInfo Members
+
+        /// <summary>
+        /// Gets the name of the real time function.
+        /// </summary>
+        /// <value>The name of the real time function.</value>
+        public string Name
+        {
+            get
+            {
+                return "CycleFrequency";
+            }
+        }
+
+        /// <summary>
+        /// Gets the description of the function.
+        /// </summary>
+        /// <value>The description of the function.</value>
+        public string Description
+        {
+            get
+            {
+                return String.Format(Resources.IDSDescriptionCycleFrequency, this.ParameterNames[0]?.ToLower());
+            }
+        }
+
+        /// <summary>
+        /// Gets the parameter types of the real time function.
+        /// </summary>
+        /// <value>The parameter types of the real time function.</value>
+        public RTFunctionInputParameterType[] ParameterTypes
+        {
+            get
+            {
+                return new RTFunctionInputParameterType[] { RTFunctionInputParameterType.Cycles };
+            }
+        }
+
+        /// <summary>
+        /// Gets the output data type of the result of the formula.
+        /// </summary>
+        /// <value>The output data type of the result of the formula.</value>
+        public RTFunctionOutputParameterType ResultValueType
+        {
+            get
+            {
+                return RTFunctionOutputParameterType.AsyncSamples;
+            }
+        }
+
+        /// <summary>
+        /// Gets the function parameter description.
+        /// </summary>
+        /// <value>The function parameter description.</value>
+        public string[] ParameterDescriptions
+        {
+            get
+            {
+                return new string[] { Resources.IDSParamCycleSourceInput };
+            }
+        }
+
+        /// <summary>
+        /// Gets the minimum number of parameters required by this function.
+        /// </summary>
+        /// <value>The minimum parameter count.</value>
+        public int MinimumParameterCount
+        {
+            get
+            {
+                return 1;
+            }
+        }
+
+        /// <summary>
+        /// Creates the RT function.
+        /// </summary>
+        /// <param name="mf">The mf.</param>
+        /// <param name="channel">The channel.</param>
+        /// <param name="lineNr">Nr in the functions string (1 if there is only one definition).</param>
+        /// <param name="name">The name.</param>
+        /// <param name="operands">The operands.</param>
+        /// <param name="errorInfo">The error info.</param>
+        /// <returns></returns>
+        public RTFDBChannelBase CreateRTFunction(IRTFormulaDBWrapper mf, RTFormulaChannel channel, int lineNr, string name, RTParseStackItem[] operands, out ErrorInfo errorInfo)
+        {
+            RTFDBChannelBase rtF = null;
+            errorInfo = null;
+
+            if (operands == null)
+            {
+                string error = String.Format(Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT, this.Name, 1, 0);
+                errorInfo = new ErrorInfo(ErrorStatus.Error, ErrorType.RTFDBParser, error);
+            }
+            else if (operands.Length < this.MinimumParameterCount)
+            {
+                string error = String.Format(Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT, this.Name, this.MinimumParameterCount, operands.Length);
+                errorInfo = new ErrorInfo(ErrorStatus.Error, ErrorType.RTFDBParser, error);
+            }
+            else if (operands.Length > this.ParameterNames.Length)
+            {
+                string error = String.Format(Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT_TOO_MUCH, this.Name, this.ParameterNames.Length, operands.Length);
+                errorInfo = new ErrorInfo(ErrorStatus.Error, ErrorType.RTFDBParser, error);
+            }
+            else
+            {
+                for (int i = 0; i < operands.Length; ++i)
+                {
+                    if (((i + 1) <= this.MinimumParameterCount) || (operands[i] != null))
+                    {
+                        errorInfo = InputParameterHelper.CheckParameter(operands[i], this.ParameterTypes[i], this.ParameterNames[i], this.Name);
+                        if (errorInfo != null)
+                            break;
+                    }
+                }
+            }
+
+            if (errorInfo == null)
+            {
+                rtF = new RTCycleFrequency(mf, channel, operands, this);
+            }
+
+            return rtF;
+        }
+
+        /// <summary>
+        /// Gets the category of this function.
+        /// </summary>
+        /// <value>The category.</value>
+        public string Category
+        {
+            get
+            {
+                return Resources.IDSCategoryCycle;
+            }
+        }
+
+        /// <summary>
+        /// Gets the example.
+        /// </summary>
+        /// <value>The example.</value>
+        public string Example
+        {
+            get
+            {
+                return String.Format(Resources.IDSExampleCycleFrequency, this.Name, this.ParameterNames[0]?.ToLower());
+            }
+        }
+
+        /// <summary>
+        /// Gets the function parameter names.
+        /// </summary>
+        /// <value>The function parameter names.</value>
+        public string[] ParameterNames
+        {
+            get
+            {
+                return new string[] { Resources.IDSParamNameCycleDetectSignal };
+            }
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// Real time function: Cycle frequency function
+    /// </summary>
+    public class RTCycleFrequency : RTFunctionBase
+    {
+        internal RTCycleFrequency(IRTFormulaDBWrapper mf, RTFormulaChannel channel, RTParseStackItem[] operands, IRTFunctionInfo functionInfo)
+            : base(mf, channel, operands, functionInfo)
+        {
+            return;
+        }
+
+        #region Overridden Properties
+
+        /// <summary>
+        /// Gets the formula operation.
+        /// </summary>
+        /// <value>The formula operation.</value>
+        protected override CtrlRTFormulaDBOperation Operation
+        {
+            get { return CtrlRTFormulaDBOperation.rtCycleFrequency; }
+        }
+
+        #endregion
+    }
+}

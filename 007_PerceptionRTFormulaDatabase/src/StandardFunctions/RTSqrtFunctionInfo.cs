@@ -1,0 +1,142 @@
+using Perception.FormulaDatabase.Support;
+using Perception.ILO.Engine;
+using Perception.RTFormulaDatabase.Functions;
+using Perception.RTFormulaDatabase.ParseStackItems;
+using Perception.RTFormulaDatabase.Properties;
+
+namespace Perception.RTFormulaDatabase.StandardFunctions
+{
+    public sealed class RTSqrtFunctionInfo : IRTFunctionInfo
+    {
+        #region IRTFunctionInfo Member
+
+        public string Name
+        {
+            get { return "Sqrt"; }
+        }
+
+        public string Description
+        {
+            get
+            {
+                return string.Format(Resources.IDSDescriptionSqrt,
+                                     ParameterNames[0]?.ToLower());
+            }
+        }
+
+        public RTFunctionInputParameterType[] ParameterTypes
+        {
+            get
+            {
+                return new[] {
+                    RTFunctionInputParameterType.Scalar | RTFunctionInputParameterType.SyncSamples | RTFunctionInputParameterType.AsyncSamples
+               };
+            }
+        }
+
+        public RTFunctionOutputParameterType ResultValueType
+        {
+            get
+            {
+                return RTFunctionOutputParameterType.SyncSamples | RTFunctionOutputParameterType.AsyncSamples | RTFunctionOutputParameterType.Scalar;
+            }
+        }
+
+        public string[] ParameterDescriptions
+        {
+            get
+            {
+                return new[] {
+                    Resources.IDSParamInput
+               };
+            }
+        }
+
+        public int MinimumParameterCount
+        {
+            get
+            {
+                return 1;
+            }
+        }
+
+        public RTFDBChannelBase CreateRTFunction(
+           IRTFormulaDBWrapper mf, RTFormulaChannel channel, int lineNr, string name, RTParseStackItem[] operands, out ErrorInfo errorInfo)
+        {
+            var _function = null as RTSqrtFunction;
+
+            errorInfo = null;
+            if (operands == null)
+            {
+                var strError = string.Format(Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT,
+                                             Name, MinimumParameterCount, 0);
+                errorInfo = new ErrorInfo(ErrorStatus.Functionelement_invalid, ErrorType.FuncElem_Function, strError);
+            }
+            else if (operands.Length < MinimumParameterCount)
+            {
+                var strError = string.Format(Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT,
+                                             Name, MinimumParameterCount, operands.Length);
+                errorInfo = new ErrorInfo(ErrorStatus.Functionelement_invalid, ErrorType.FuncElem_Function, strError);
+            }
+            else if (operands.Length > (ParameterNames.Length))
+            {
+                var strError = string.Format(Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT_TOO_MUCH,
+                                             Name, ParameterNames.Length, operands.Length);
+                errorInfo = new ErrorInfo(ErrorStatus.Functionelement_invalid, ErrorType.FuncElem_Function, strError);
+            }
+            else
+            {
+                for (var il = 0; il < operands.Length; il++)
+                {
+                    if ((il + 1 <= MinimumParameterCount) || (operands[il] != null))
+                    {
+                        errorInfo = InputParameterHelper.CheckParameter(operands[il],
+                            ParameterTypes[il], ParameterNames[il], Name);
+                        if (errorInfo != null)
+                        {
+                            break;
+                        }
+                    }
+                }
+            }
+            if (errorInfo == null)
+            {
+                _function = new RTSqrtFunction(mf,
+                                                  channel,
+ operands, this) {};
+            }
+            return _function;
+        }
+
+        public string Category
+        {
+            get
+            {
+                return Resources.IDSCategoryMath;
+            }
+        }
+
+
+        public string Example
+        {
+            get
+            {
+                return string.Format(Resources.IDSExampleSqrt, Name);
+            }
+        }
+
+        #endregion
+
+
+
+        public string[] ParameterNames
+        {
+            get
+            {
+                return new[] {
+                    Resources.IDSParamNameInput1
+               };
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+class VersionNumber
+{
+    public const string MajorMinorPrefix  = "7.26.";
+    
+
+}

@@ -1,0 +1,1 @@
+class VersionNumber { public const string MajorMinorPrefix = "7.26."; }

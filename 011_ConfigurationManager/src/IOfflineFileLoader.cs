@@ -1,0 +1,7 @@
+namespace ConfigurationManager
+{
+    internal interface IOfflineFileLoader
+    {
+        void LoadFile(string FileName);
+    }
+}
