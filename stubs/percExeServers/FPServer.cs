@@ -1,0 +1,51 @@
+// Stand-in for the front-panel COM server "OfflineSetupFPServer.exe" (type library percExeServers).
+// There is no COM here: Perception.Win32.Ole32.CoCreateExecutableComObject creates CFPServerClass
+// directly. The server keeps the front-panel texts by ID; Reset blanks them all, as the program asks
+// when it starts and when it ends.
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace percExeServers
+{
+	/// <summary>
+	/// The callbacks a client hands to the front-panel server.
+	/// </summary>
+	[ComVisible(true)]
+	public interface IFPServerCallback
+	{
+		void CloseProcessRequested();
+		void FrontPanelTextChanged(string bstrText, string bstrID);
+		void ProgressChanged();
+		void StatusChanged(bool fStatus, string bstrText);
+	}
+
+	/// <summary>
+	/// The front-panel server's interface.
+	/// </summary>
+	[ComVisible(true)]
+	public interface IFPServer
+	{
+		/// <summary>Blanks every front-panel text the server holds.</summary>
+		void Reset();
+	}
+
+	/// <summary>
+	/// The coclass interface of the server.
+	/// </summary>
+	public interface CFPServer : IFPServer
+	{
+	}
+
+	/// <summary>
+	/// The server itself.
+	/// </summary>
+	public class CFPServerClass : CFPServer
+	{
+		private readonly Dictionary<string, string> m_Texts = new Dictionary<string, string>();
+
+		public void Reset()
+		{
+			m_Texts.Clear();
+		}
+	}
+}
