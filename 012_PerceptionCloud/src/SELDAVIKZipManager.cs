@@ -92,11 +92,11 @@ namespace Perception.Cloud
 
             foreach (FileInfo fileInfo in fileInfos)
             {
-                string filepath = Path.GetFileNameWithoutExtension(directory) + "/" + fileInfo.Name;
+                string filepath = Path.GetFileName(directory) + "/" + fileInfo.Name;
 
                 if (!String.IsNullOrEmpty(topdir))
                 {
-                    filepath = topdir + "/" + filepath;
+                    filepath = topdir + filepath;
                 }
 
                 AddFileToArchiveStream(fileInfo.FullName, filepath, archive);
@@ -104,7 +104,7 @@ namespace Perception.Cloud
 
             if (recursive)
             {
-                string topdir2 = topdir + Path.GetFileNameWithoutExtension(directory) + "/";
+                string topdir2 = topdir + Path.GetFileName(directory) + "/";
 
                 foreach (DirectoryInfo dirInfo in dirInfos)
                 {
