@@ -112,6 +112,7 @@ namespace Perception
         Info = 0x0400,
         HighPowerHighVoltage = 0x0800,
         Demo = 0x4000,
+        Beta = 0x8000,
         Team = 0x10000,
         Sequencer = 0x20000,
         HighVoltageImpulseAnalysis = 0x40000,

@@ -1,6 +1,6 @@
 using Perception.CommonApi.APIWrapper.Interfaces;
 using Perception.Driver.Base;
-using Perception.PerceptionDriver;
+using PerceptionDriver;
 
 namespace Perception.Driver.CommonApi
 {

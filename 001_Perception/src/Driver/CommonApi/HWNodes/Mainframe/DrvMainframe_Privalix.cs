@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
 
 using PerceptionDriver;
-using Perception.Driver.CommonApi.HWNodes.Device;
 using Perception.Driver.CommonApi.HWNodes.Recorder;
 using Perception.Driver.Base;
 
