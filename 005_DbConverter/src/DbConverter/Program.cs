@@ -20,6 +20,8 @@ namespace DbConverter
                 startindex = parameters.IndexOf("=", startindex + 1);
                 stopindex = parameters.IndexOf("val", startindex + 1);
                 splitargs[i] = parameters.Substring(startindex + 1, (stopindex.Equals(-1) ? parameters.Length : stopindex) - startindex - 1);
+                if (!stopindex.Equals(-1) && splitargs[i].Length > 1)
+                    splitargs[i] = splitargs[i].Remove(splitargs[i].Length - 1);
             }
 
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
@@ -29,7 +31,7 @@ namespace DbConverter
         }
         static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
-            var path = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), @"..\Perception.Win32.dll");
+            var path = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), @"../Perception.Win32.dll");
             if (File.Exists(path))
             {
                 return Assembly.LoadFrom(path);

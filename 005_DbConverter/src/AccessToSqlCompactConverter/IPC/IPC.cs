@@ -30,7 +30,7 @@ namespace AccessToSqlCompactConverter.IPC
                 if (!m_PipeClient.IsConnected)
                     m_PipeClient.Connect(100);
 
-                if (m_PipeClient.NumberOfServerInstances > 0)                
+                if (m_PipeClient.IsConnected)                
                     {
                     m_MessageWriter = new StreamWriter(m_PipeClient);
                     // AutoFlush pushes each line into the pipe as soon as it is written.

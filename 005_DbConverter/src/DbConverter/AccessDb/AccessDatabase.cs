@@ -1,9 +1,10 @@
+extern alias DataStandIns;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using System.Globalization;
-using System.Data.OleDb;
+using DataStandIns::System.Data.OleDb;
 using DbConverter;
 using DbConverter.Databasetable;
 
