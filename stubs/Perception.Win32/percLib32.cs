@@ -31,7 +31,7 @@ namespace Perception.Win32
 			Write(category.ToString(), strSource + ": " + strMessage);
 		}
 
-		public static void PERC_ASSERT(bool bCondition, string strMessage, PercSeverity severity)
+		public static void PERC_ASSERT(bool bCondition, string strMessage, PercSeverity severity = PercSeverity.ERR)
 		{
 			if (!bCondition)
 			{

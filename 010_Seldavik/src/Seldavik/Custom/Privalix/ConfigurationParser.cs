@@ -109,7 +109,7 @@ namespace Seldavik.Custom.Privalix
             {
                 return true;
             }
-            if ((string.Compare(config1.MacAddress, config2.MacAddress, true) == 0))
+            if ((string.Compare(config1.MacAddress, config2.MacAddress, true) == 0) && config1.MacAddress != "- - -")
             {
                 return true;
             }

@@ -228,6 +228,13 @@ namespace Seldavik.Api.Privalix.StreamingDllInterfacing
         /// <param name="packetRate">The domain rate.</param>
         internal static void ChooseSessionDevicePacketRate(int sessionID, int devId, double packetRate)
     {
+      int result = NativeMethods.SELDAVIK_Stream_ChooseSessionDevicePacketRate(sessionID, devId, packetRate);
+      LogResult(result);
+
+      if (result != SUCCESS)
+      {
+        throw new StreamingInitializationFailedException(string.Format("Streaming error code {0}: The packet rate {1} is not supported for device {2}", result, packetRate, devId));
+      }
     }
 
     /// <summary>

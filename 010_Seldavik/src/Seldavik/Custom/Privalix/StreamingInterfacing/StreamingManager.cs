@@ -123,14 +123,13 @@ namespace Seldavik.Custom.Privalix.StreamingInterfacing
             }
 
             int deviceId = device.StreamingUniqueID;
-            double initialSampleRate = 0;
 
             for (int index = 0; index < signals.Count; ++index)
             {
                 int signalId = index;
                 string signalPath = signals[index].GetUniqueID();
 
-                StreamingWrapper.InitSessionDeviceGroupSignal(this._sessionID, deviceId, signalId, signalPath, initialSampleRate, false);
+                StreamingWrapper.InitSessionDeviceGroupSignal(this._sessionID, deviceId, signalId, signalPath, (double)signals[index].SampleRate, false);
             }
 
         }
