@@ -18,7 +18,7 @@ namespace Cloud.Tests
 		static readonly RSACryptoServiceProvider s_Receiver = new RSACryptoServiceProvider(2048);
 		static readonly string s_Staging = Path.Combine(Path.GetTempPath(), "clouduploadtool");
 
-		static SELDAVIKReport Report(CloudStorage scratch, string container)
+		static SELDAVIKReport Report(Scratch scratch, string container)
 		{
 			SELDAVIKReport report = new SELDAVIKReport { EndpointURI = scratch.BaseUri + container + "/" };
 			report.QueuedFiles.Add(scratch.Write("in/run.cfg", "config"));
@@ -42,7 +42,7 @@ namespace Cloud.Tests
 		[Fact]
 		public void StartUpload_StoresTheEncryptedArchiveItsMetadataAndTheWrappedKey()
 		{
-			using (CloudStorage scratch = new CloudStorage().Start())
+			using (Scratch scratch = new Scratch().Start())
 			{
 				Directory.CreateDirectory(Path.Combine(scratch.Storage, "reports"));
 				SELDAVIKReport report = Report(scratch, "reports");
@@ -71,7 +71,7 @@ namespace Cloud.Tests
 		[Fact]
 		public void StartUpload_WithTheServerDownGivesNoConnection_ARefusedFileGivesItsResultAndLeavesNoStagingFiles()
 		{
-			using (CloudStorage scratch = new CloudStorage())
+			using (Scratch scratch = new Scratch())
 			{
 				List<State> states = new List<State>();
 				Assert.Equal(Result.NO_CONNECTION, Upload(Report(scratch, "reports"), new SELDAVIKHttpCloudManager(scratch.BaseUri), states));
@@ -107,7 +107,7 @@ namespace Cloud.Tests
 				{ CloudResult.UNKNOWN_SERVER_ERROR, Result.UNKNOWN_SERVER_ERROR },
 				{ (CloudResult)99, Result.UNKNOWN },
 			};
-			using (CloudStorage scratch = new CloudStorage())
+			using (Scratch scratch = new Scratch())
 				foreach (var pair in expected)
 					Assert.Equal(pair.Value, Upload(Report(scratch, "reports"), new RefusingCloud { Result = pair.Key }, new List<State>()));
 		}

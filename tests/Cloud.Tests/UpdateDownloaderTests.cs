@@ -14,7 +14,7 @@ namespace Cloud.Tests
 		[Fact]
 		public void PerformGETRequest_GivesTheManifest_StartDownloadFile_WritesTheFileWithProgress()
 		{
-			using (CloudStorage scratch = new CloudStorage().Start())
+			using (Scratch scratch = new Scratch().Start())
 			{
 				File.WriteAllText(Path.Combine(scratch.Storage, "manifest.xml"), "<update version=\"2.0\"/>");
 				byte[] setup = Enumerable.Range(0, 300000).Select(i => (byte)i).ToArray();
@@ -42,7 +42,7 @@ namespace Cloud.Tests
 		[Fact]
 		public void PerformGETRequest_GivesEmptyTextAndLogsAnErrorForAMissingManifest()
 		{
-			using (CloudStorage scratch = new CloudStorage().Start())
+			using (Scratch scratch = new Scratch().Start())
 			{
 				TextWriter stderr = Console.Error;
 				StringWriter log = new StringWriter();

@@ -12,7 +12,7 @@ namespace Cloud.Tests
 		[Fact]
 		public void CompressFiles_PutsFilesAtTheRootAndFoldersWithTheirTree_DecompressArchiveRestoresThem()
 		{
-			using (CloudStorage scratch = new CloudStorage())
+			using (Scratch scratch = new Scratch())
 			{
 				string file = scratch.Write("in/run.cfg", "config");
 				scratch.Write("in/logs.v2/a.log", "a");
@@ -38,7 +38,7 @@ namespace Cloud.Tests
 		[Fact]
 		public void CompressFiles_RefusesAnEmptyList_DecompressArchiveRefusesToOverwriteOrAMissingArchive()
 		{
-			using (CloudStorage scratch = new CloudStorage())
+			using (Scratch scratch = new Scratch())
 			{
 				SELDAVIKZipManager zip = new SELDAVIKZipManager();
 				string archive = Path.Combine(scratch.Folder, "out.zip");

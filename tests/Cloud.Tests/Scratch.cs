@@ -11,19 +11,19 @@ using Xunit;
 namespace Cloud.Tests
 {
 	/// <summary>A scratch folder, and the cloud storage stand-in serving its "storage" sub-folder on a free loopback port.</summary>
-	public sealed class CloudStorage : IDisposable
+	public sealed class Scratch : IDisposable
 	{
 		public readonly string Folder = Path.Combine(Path.GetTempPath(), "Cloud.Tests." + Guid.NewGuid().ToString("N"));
 		public readonly string Storage;
 		public readonly string BaseUri = "http://127.0.0.1:" + FreePort() + "/";
 		CloudStorageServer m_Server;
 
-		public CloudStorage()
+		public Scratch()
 		{
 			Storage = Directory.CreateDirectory(Path.Combine(Folder, "storage")).FullName;
 		}
 
-		public CloudStorage Start()
+		public Scratch Start()
 		{
 			m_Server = new CloudStorageServer(new Uri(BaseUri), Storage);
 			return this;
