@@ -47,7 +47,12 @@ namespace ConfigurationManager
 					// one file per command line: for "a.pnrf b.pvwb" only a.pnrf is loaded.
 					if (Info.Exists && m_Extensions.Contains(Info.Extension.TrimStart('.')))
 					{
-						m_OfflineFileLoader.LoadFile(i);
+						// The forwarded file comes in on a remoting thread; the form loads it on its own.
+						System.Windows.Forms.Control form = m_OfflineFileLoader as System.Windows.Forms.Control;
+						if (form != null && form.InvokeRequired)
+							form.BeginInvoke(new ParseCommandLineDelegate(m_OfflineFileLoader.LoadFile), i);
+						else
+							m_OfflineFileLoader.LoadFile(i);
 						break;
 					}
 				}

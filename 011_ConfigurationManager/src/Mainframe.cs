@@ -58,7 +58,7 @@ namespace ConfigurationManager
             if (xmlNodeMainFrame == null)
                 return;
             // Read all Recorder Configuration from the XML File
-            XmlNode xmlNodeReccorders = xmlNodeMainFrame.SelectSingleNode("//Recorders");
+            XmlNode xmlNodeReccorders = xmlNodeMainFrame.SelectSingleNode("Recorders");
             if (xmlNodeReccorders != null)
             {
                 XmlNodeList xmlRecords = xmlNodeReccorders.SelectNodes(".//Recorder");
@@ -125,11 +125,9 @@ namespace ConfigurationManager
             if (xmlNode2 != null)
                 ExtendedNetwork = XmlConvert.ToInt32(xmlNode2.InnerXml);
             // Old IFE style mainframe?
-            Revision = 0;
-            if (!string.IsNullOrEmpty(SerialNumber))
+            if (xmlNodeMainFrame.SelectSingleNode(XML_REVISION) == null && !string.IsNullOrEmpty(SerialNumber))
                 if (SerialNumber.StartsWith("IFE", StringComparison.OrdinalIgnoreCase))
                     Revision = 2;
-            ExtendedNetwork = 0;
             m_bDirty = false;
         }
         #endregion
