@@ -62,7 +62,8 @@ namespace DbConverter.Tests
         [Fact]
         public void MergesProbesIntoCopyOfCompactDatabase()
         {
-            string main = PathOf("main.sdf"), probes = PathOf("probes.sdf"), log = PathOf("merge.txt");
+            // The merge copies the probes database into the temp folder under its own name: a name of this test's own.
+            string main = PathOf("main.sdf"), probes = PathOf(Path.GetFileName(m_Dir) + ".sdf"), log = PathOf("merge.txt");
             const string groups = "CREATE TABLE [Groups] (GroupIndex INTEGER PRIMARY KEY AUTOINCREMENT, Name NVARCHAR (50), ParentIndex BIGINT);";
             Sql(main, groups + @"CREATE TABLE [SenPara] (TID NVARCHAR (32) NOT NULL PRIMARY KEY, GroupIndex BIGINT, Description NVARCHAR (100));
                 INSERT INTO Groups VALUES (1000, 'Rig', 0), (1001, 'Wing', 1000); INSERT INTO SenPara VALUES ('T1', 1001, 'Strain A');");
