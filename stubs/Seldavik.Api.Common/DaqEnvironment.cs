@@ -20,7 +20,8 @@ namespace Seldavik.Api.Common
 
         DaqEnvironment()
         {
-            string folder = Path.GetDirectoryName(typeof(DaqEnvironment).Assembly.Location);
+            // CodeBase: where the assembly was loaded from, also when it runs from a shadow copy.
+            string folder = Path.GetDirectoryName(new Uri(typeof(DaqEnvironment).Assembly.CodeBase).LocalPath);
             m_Plugins = Directory.GetFiles(folder, "Seldavik.Api.Common.*.dll").OrderBy(file => file, StringComparer.Ordinal)
                 .SelectMany(file => Assembly.LoadFrom(file).GetExportedTypes())
                 .Where(type => typeof(IDevicePlugin).IsAssignableFrom(type) && !type.IsAbstract)
