@@ -31,6 +31,7 @@ namespace ConfigurationManager
 
         private Mainframe m_Mainframe;
         private CMainForm m_MainForm;
+        private MainframeOptions m_Options;
         private bool m_bRunning = false;
         /// <summary>
         /// Set when the mainframe has no options; the window then closes and removes the
@@ -51,6 +52,11 @@ namespace ConfigurationManager
             InitializeComponent();
 
             Text = m_Mainframe.NetworkName;
+
+            // A mainframe without options is reported once the window loads.
+            m_Options = Program.m_ConfigOptions.MainframeOptionsFromMainframe(m_Mainframe);
+            if (m_Options != null)
+                ShowMainframe(m_Options);
         }
 
         /// <summary>
@@ -78,15 +84,13 @@ namespace ConfigurationManager
         {
             base.OnLoad(e);
 
-            MainframeOptions options = Program.m_ConfigOptions.MainframeOptionsFromMainframe(m_Mainframe);
-            if (options == null)
+            if (m_Options == null)
             {
                 // The main form reports it and closes this window.
                 m_bProblem = true;
                 m_MainForm.MainframeProblem(m_Mainframe, this);
                 return;
             }
-            ShowMainframe(options);
 
             // A recorder outside the chassis' slots can't be shown; the main form takes it out.
             foreach (Recorder recorder in m_Mainframe.Recorders)
@@ -168,7 +172,7 @@ namespace ConfigurationManager
         /// </summary>
         private void ShowMainframe(MainframeOptions options)
         {
-            Bitmap chassis = ChassisPicture(options);
+            Bitmap chassis = new Bitmap(ChassisPicture(options));
             pictureBoxMainframe.Image = chassis;
             pictureBoxMainframe.Size = chassis.Size;
             ClientSize = chassis.Size;
