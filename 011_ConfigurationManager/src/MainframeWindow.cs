@@ -92,16 +92,25 @@ namespace ConfigurationManager
                 return;
             }
 
-            // A recorder outside the chassis' slots can't be shown; the main form takes it out.
+            // Checked once the windows loaded before have had their turn, so that a window
+            // closed for a problem closes before this one reports its own.
+            BeginInvoke(new MethodInvoker(CheckRecorders));
+            ShowRecorders();
+
+            if (m_MainForm.AutoPower)
+                StartMainframe();
+        }
+
+        /// <summary>
+        /// A recorder outside the chassis' slots can't be shown; the main form takes it out.
+        /// </summary>
+        private void CheckRecorders()
+        {
             foreach (Recorder recorder in m_Mainframe.Recorders)
             {
                 if (m_Slots[recorder.Slot] == null)
                     m_MainForm.RecorderProblem(m_Mainframe, recorder);
             }
-            ShowRecorders();
-
-            if (m_MainForm.AutoPower)
-                StartMainframe();
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)

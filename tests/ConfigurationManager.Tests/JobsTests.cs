@@ -257,6 +257,30 @@ namespace ConfigurationManager.Tests
 		}
 
 		[Fact]
+		public void MainframeOrRecorderWithoutPlaceIsReportedAndTakenOut()
+		{
+			string file = m_Fixture.Write("problem.pofflineconfig", ConfigurationManagerFixture.Sample
+				.Replace("<MainframeType>2</MainframeType>", "<MainframeType>5</MainframeType>")
+				.Replace("<Slot>2</Slot>", "<Slot>9</Slot>"));
+			Ui.Run(() =>
+			{
+				using (var answers = new Answers(DialogResult.OK, DialogResult.OK))
+				using (CMainForm form = Start(file))
+				{
+					for (int i = 0; i < 200 && form.MdiChildren.Length > 1; i++)
+					{
+						Application.DoEvents();
+						Thread.Sleep(10);
+					}
+					Assert.Equal(new[] { "Tower" }, form.MdiChildren.Select(f => f.Text));
+					Assert.Equal(0, ConfigurationOf(form).Mainframes.Single().RecorderCount);
+					Assert.Contains(answers.Texts, t => t.Contains("Mainframe Portable is removed"));
+					Assert.Contains(answers.Texts, t => t.Contains("slot H of mainframe Tower does not fit"));
+				}
+			});
+		}
+
+		[Fact]
 		public void HelpPageKeepsTheShowAtStartupChoice()
 		{
 			Ui.Run(() =>
