@@ -760,7 +760,7 @@ namespace Perception.RTFormulaDatabase
         private void DisposeChannel(bool bEndOfUpdate, bool bDisconnect = false)
         {
             if (m_FormulaChannel != null)
-                m_FormulaChannel.Dispose();
+                ((IDisposable)m_FormulaChannel).Dispose();
             if (m_FormulaChannel != null)
             {
                 UnhookRenameEvents();

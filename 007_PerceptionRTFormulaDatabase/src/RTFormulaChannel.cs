@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using Perception.FormulaDatabase.Support;
 using Perception.ILO.Engine;
 using Perception.Interfaces.RTFormulas;
-using Perception.Interfaces.ScopeApp;
 using Perception.RTFormulaDatabase.Parser;
 using CLR = Perception.RTFormulaDatabase.ParseStackItems;
 using Perception.RTFormulaDatabase.Properties;

@@ -8,7 +8,6 @@
  * its output. The four objects live in fields that are replaced together on start and released
  * together on stop.
  */
-using PerceptionCommon;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

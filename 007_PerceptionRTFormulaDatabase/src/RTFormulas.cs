@@ -260,7 +260,7 @@ namespace Perception.RTFormulaDatabase
 						continue;
 					if (formulaSettings.DisposeFormula)
 					{
-						formulaSettings.Formula.Dispose(bNoUpdates: false);
+						formulaSettings.Formula.Dispose(bDisconnect: false);
 						m_bDeployNodes = true;
 						continue;
 					}
@@ -401,7 +401,7 @@ namespace Perception.RTFormulaDatabase
 			{
 				if (null != formula)
 				{
-					formula.Dispose(bNoUpdates: true);	//delete all formulas
+					formula.Dispose(bDisconnect: true);	//delete all formulas
 				}
 			}
 			m_SystemFormulas.Clear();

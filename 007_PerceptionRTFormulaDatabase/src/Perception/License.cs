@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.IO;
 using Perception.Win32;
 
@@ -291,6 +291,7 @@ namespace Perception
 		/// Demo mode
 		/// </summary>
 		Demo						=0x4000,
+		Beta						=0x8000,
 		
 		/// <summary>
 		/// Activate team features

@@ -1,6 +1,5 @@
 using Perception.ILO.Engine;
 using Perception.FormulaDatabase.Support;
-using Perception.Interfaces.FormulaDatabase;
 using Perception.RTFormulaDatabase.Functions;
 using Perception.RTFormulaDatabase.ParseStackItems;
 using Perception.RTFormulaDatabase.Properties;

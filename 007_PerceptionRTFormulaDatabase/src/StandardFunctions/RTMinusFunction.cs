@@ -2,7 +2,6 @@ namespace Perception.RTFormulaDatabase.StandardFunctions
 {
     using FormulaDatabase.Support;
     using Functions;
-    using Interops.Logger;
     using ParseStackItems;
     using Properties;
     using System;

@@ -2,7 +2,6 @@ using Perception.ILO.Engine;
 using Perception.FormulaDatabase.Support;
 using Perception.Interfaces.RTFormulas;
 using Perception.RTFormulaDatabase.Functions;
-using Perception.RTFormulaDatabase.Parsing;
 using Perception.RTFormulaDatabase.ParseStackItems;
 
 namespace Perception.RTFormulaDatabase.StandardFunctions

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Perception.Common.DataMgrHelper;
-using Perception.RTFormulaDatabase.Interfaces;
 using Perception.Win32;
 using RecordingInterface;
 

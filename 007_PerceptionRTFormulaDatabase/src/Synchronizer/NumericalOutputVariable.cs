@@ -3,7 +3,6 @@
  * and Update copies it into DisplayedValue. Clear resets both numbers to NaN and the unit to empty
  * and marks the variable cleared; any write to Value removes that mark again.
  */
-using PerceptionCommon;
 
 namespace Perception.RTFormulaDatabase.Synchronizer
 {

@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Perception.Common.DataMgrHelper;
-using Perception.RTFormulaDatabase.Interfaces;
 using Perception.Win32;
 using RecordingInterface;
 

@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
-using PerceptionCommon;
 using static Perception.RTFormulaDatabase.Synchronizer.DataSubscriber;
 
 namespace Perception.RTFormulaDatabase.Synchronizer

@@ -1,0 +1,18 @@
+using Perception.ILO.Engine;
+
+namespace Perception.Interfaces.RTFormulas
+{
+	/// <summary>
+	/// The sources a formula can refer to by name: input channels, other formulas, constants.
+	/// </summary>
+	public interface IRTFSourcesManaged
+	{
+		/// <summary>The entry of this name, or null.</summary>
+		IRTFSourceEntryManaged this[string name] { get; }
+
+		void MakeValidName(ref string name, RTFSourcesValidateName flags);
+
+		/// <summary>A new node id, unique on the mainframe.</summary>
+		int GenerateID();
+	}
+}

@@ -1,0 +1,9 @@
+namespace Perception.Interfaces
+{
+	/// <summary>
+	/// Marks a feature that is released as a preview.
+	/// </summary>
+	public interface IPreRelease
+	{
+	}
+}
