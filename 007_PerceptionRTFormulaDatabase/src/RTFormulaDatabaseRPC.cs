@@ -148,7 +148,7 @@ namespace Perception.RTFormulaDatabase
 
             values?.Insert(0, timeStamp);
 
-            value = values.ToArray();
+            value = values?.ToArray();
 
             return RPC_CallbackResult.SUCCEEDED;
         }
@@ -166,7 +166,7 @@ namespace Perception.RTFormulaDatabase
             List<double> values = null;
             List<String> names = null;
             m_SynchronizationBlock.GetSynchronizedOutput(out timeStamp, out values, out names);
-            value = names.ToArray();
+            value = names?.ToArray();
 
             return RPC_CallbackResult.SUCCEEDED;
         }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Perception.ILO.Engine;
+using Perception.RPC_Callback;
 
 namespace Perception.RTFormulaDatabase
 {
@@ -14,6 +15,7 @@ namespace Perception.RTFormulaDatabase
 		private static readonly RTFormulasManager s_Instance = new RTFormulasManager();
 		private readonly object m_Lock = new object();
 		private readonly Dictionary<RTFormulas, CtrlMainFrame> m_Mainframes = new Dictionary<RTFormulas, CtrlMainFrame>();
+		private RTFormulaDatabaseRPC m_RemoteControl;
 
 		private RTFormulasManager()
 		{
@@ -60,6 +62,19 @@ namespace Perception.RTFormulaDatabase
 			lock (m_Lock)
 			{
 				m_Mainframes.Remove(formulas);
+			}
+		}
+
+		/// <summary>
+		/// Answers the remote-control requests of the formula database through the program's
+		/// callback manager (null disconnects).
+		/// </summary>
+		public void ConnectRemoteControl(IRPC_CallbackManager callbackManager)
+		{
+			lock (m_Lock)
+			{
+				m_RemoteControl?.Dispose();
+				m_RemoteControl = callbackManager == null ? null : new RTFormulaDatabaseRPC(callbackManager);
 			}
 		}
 

@@ -1,6 +1,8 @@
 // Stand-in for a mainframe's real-time formula database: keeps the text lines and each formula's
 // node graph, checks and "deploys" the graphs (every operand must refer to a node that exists) and
-// reports the outcome to the connected event sinks. Scalar-only graphs are computed here.
+// reports the outcome to the connected event sinks. Scalar-only graphs are computed here; while a
+// run goes, the stored scalar formulas are sampled (SampleRate per second) into the data pool as
+// "Active.RTFormulas.<recorder>.<formula>".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -64,7 +66,59 @@ namespace Perception.ILO.Engine
 		internal CtrlRTFormulaDB(CtrlMainFrame mainframe)
 		{
 			m_Mainframe = mainframe;
+			m_Mainframe.AcquisitionSystem.Groups.GroupAll.AcquisitionStateChanged += OnAcquisitionStateChanged;
 		}
+
+		#region sampling while a run goes
+		public const double SampleRate = 100.0;
+		private System.Threading.Timer m_Sampler;
+		private DateTime m_RunStart;
+		private long m_SamplesWritten;
+
+		private void OnAcquisitionStateChanged(object sender, int running, int oneShot, int stopping, int paused, int idle)
+		{
+			lock (m_Lock)
+			{
+				if (running > 0 && m_Sampler == null)
+				{
+					m_RunStart = DateTime.UtcNow;
+					m_SamplesWritten = 0;
+					m_Sampler = new System.Threading.Timer(state => Sample(), null, 0, 20);
+				}
+				else if (running == 0 && m_Sampler != null)
+				{
+					m_Sampler.Dispose();
+					m_Sampler = null;
+				}
+			}
+		}
+
+		private void Sample()
+		{
+			List<Tuple<string, double>> values = new List<Tuple<string, double>>();
+			double[] times;
+			lock (m_Lock)
+			{
+				if (m_Sampler == null)
+					return;
+				long due = (long)((DateTime.UtcNow - m_RunStart).TotalSeconds * SampleRate) + 1;
+				if (due <= m_SamplesWritten)
+					return;
+				times = new double[due - m_SamplesWritten];
+				for (int i = 0; i < times.Length; i++)
+					times[i] = (m_SamplesWritten + i) / SampleRate;
+				m_SamplesWritten = due;
+				foreach (Formula formula in m_Formulas.Values)
+				{
+					double value;
+					if (formula.StorageEnabled && formula.CreateMonitor && !string.IsNullOrEmpty(formula.Name) && TryGetScalarValue(formula.Id, out value))
+						values.Add(Tuple.Create("Active.RTFormulas." + m_Mainframe.FormulaRecorderName + "." + formula.Name, value));
+				}
+			}
+			foreach (Tuple<string, double> value in values)
+				Perception.Common.DataMgrHelper.PoolEntryEx.AddSamples(value.Item1, times, Enumerable.Repeat(value.Item2, times.Length).ToArray());
+		}
+		#endregion
 
 		public string MainFrameName { get { return m_Mainframe.Name; } }
 

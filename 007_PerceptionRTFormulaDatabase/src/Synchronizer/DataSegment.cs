@@ -208,9 +208,9 @@ namespace Perception.RTFormulaDatabase.Synchronizer
 			if (m_Data.Count == 0)
 				return 0;
 
-			// Samples to skip are the span from the new start to one step past the last end, in
-			// steps, truncated. End 10, step 1 and new start 9 give (10 + 1 − 9) / 1 = 2.
-			double overlapingCount = Math.Max(0, m_Data.Last().Section.End + m_Xstep - startOfNewSection) / m_Xstep;
+			// Samples to skip are the span from the new start to the last end (already one step past
+			// the last sample), in steps, truncated. End 10, step 1 and new start 9 give (10 − 9) / 1 = 1.
+			double overlapingCount = Math.Max(0, m_Data.Last().Section.End - startOfNewSection) / m_Xstep;
 			return (int)overlapingCount;
 		}
 
