@@ -46,6 +46,7 @@ namespace ConfigurationManager
         /// Only stored here and exposed through AutoPower; this form never reads it otherwise.
         /// </summary>
         private bool m_bAutoPower = false;
+        private bool m_bShowHelp = true;
         /// <summary>
         /// Single modeless module window, created on first use and created again once the old one
         /// has been disposed.
@@ -58,6 +59,7 @@ namespace ConfigurationManager
             // Initialize variables
             m_bAdvanced = Advanced;
             m_bAutoPower = PowerOn;
+            m_bShowHelp = ShowHelp;
 
             // Required for Windows Form Designer support
             InitializeComponent();
@@ -535,6 +537,21 @@ namespace ConfigurationManager
             HelpDialog help = new HelpDialog(false);
             help.ShowDialog(this);
             help.Dispose();
+        }
+
+        /// <summary>
+        /// Shows the help page with its "don't show" checkbox once the form is up, unless /NoHelp
+        /// was given or the user turned it off.
+        /// </summary>
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            if (m_bShowHelp && ConfigurationManager.Properties.Settings.Default.ShowHelp)
+            {
+                HelpDialog help = new HelpDialog(true);
+                help.ShowDialog(this);
+                help.Dispose();
+            }
         }
 
         private void MenuItemAbout_Click(object sender, EventArgs e)

@@ -281,16 +281,25 @@ namespace ConfigurationManager.Tests
 		}
 
 		[Fact]
-		public void HelpPageKeepsTheShowAtStartupChoice()
+		public void HelpPageAtStartupKeepsTheShowAtStartupChoice()
 		{
 			Ui.Run(() =>
 			{
-				using (var help = new HelpDialog(true))
+				using (var answers = new Answers(f => { Ui.Find<CheckBox>(f, "chkDontShow").Checked = true; return DialogResult.OK; }))
 				{
-					help.Show();
-					Assert.Contains("Help", help.Text);
-					Ui.Find<CheckBox>(help, "chkDontShow").Checked = true;
-					help.Close();
+					using (var form = new CMainForm("", true, false, true))
+					{
+						form.Show();
+						Application.DoEvents();
+					}
+					// Turned off: the next start shows no help.
+					using (var form = new CMainForm("", true, false, true))
+					{
+						form.Show();
+						Application.DoEvents();
+					}
+					Assert.Single(answers.Texts);
+					Assert.Contains("Help", answers.Texts[0]);
 				}
 			});
 			Assert.False(Properties.Settings.Default.ShowHelp);
