@@ -11,7 +11,7 @@ namespace Perception.Example
 	{
 		/// <summary>formulas &lt;channel names&gt; -- &lt;Name=Expression | @file&gt; ...: a stand-in mainframe with those input
 		/// channels (recorder 1, channels 1..n) and its formula sheet; sets each line and prints its errors, its deployed
-		/// node graph and its stored text line.</summary>
+		/// node graph and its stored text line; then a second sheet reads the lines back.</summary>
 		static int formulas(string[] args)
 		{
 			int separator = Array.IndexOf(args, "--");
@@ -50,6 +50,9 @@ namespace Perception.Example
 				string text;
 				Console.WriteLine("  text line: {0}", mainframe.RTFormulaDB.TextLines.TryGetValue(formula.LineNumber, out text) ? text : "(none)");
 			}
+			RTFormulasManager.Instance.RemoveFormulas(mainframe);
+			RTFormulas second = RTFormulasManager.Instance.GetFormulas(mainframe);
+			Console.WriteLine("a second sheet over the mainframe read back: {0}", string.Join(", ", second.GetRTFormulas().Where(f => !f.IsEmpty()).Select(f => f.Name + " = " + f.Expression)));
 			return 0;
 		}
 	}
