@@ -71,14 +71,14 @@ namespace Perception.RTFormulaDatabase
 		{
 			get
 			{
-				if (string.IsNullOrEmpty(name) || m_Sources[name] == null)
+				if (string.IsNullOrEmpty(name))
 					return null;
 				lock (m_Entries)
 				{
 					SourceEntry entry;
 					if (!m_Entries.TryGetValue(name, out entry))
 					{
-						entry = new SourceEntry(m_Sources, m_Sources[name].Name);
+						entry = new SourceEntry(m_Sources, m_Sources[name]?.Name ?? name);
 						m_Entries.Add(name, entry);
 					}
 					return entry;

@@ -97,6 +97,27 @@ namespace RTFormulaDatabase.Tests
 		}
 
 		[Fact]
+		public void BottomUp_FormulaBeforeTheOneItUses_DeploysOnceItAppearsAndReadsBack()
+		{
+			RTFormula twice = Set(1, "Twice", "Base * 2");
+			Assert.Equal("Argument 'Base' undefined.", Errors(twice));
+			RTFormula baseLine = Set(2, "Base", "5");
+
+			double value;
+			Assert.Equal("", Errors(twice));
+			Assert.Equal(baseLine.ChannelID, Nodes(twice)[0].Alias);
+			Assert.True(m_Mainframe.RTFormulaDB.TryGetScalarValue(twice.FormulaID, out value));
+			Assert.Equal(10.0, value);
+
+			RTFormulasManager.Instance.RemoveFormulas(m_Mainframe);
+			RTFormulas second = RTFormulasManager.Instance.GetFormulas(m_Mainframe);
+			Assert.Equal("", Errors(second[1]));
+			Assert.Equal(second[2].ChannelID, m_Mainframe.RTFormulaDB.Formulas.Single(f => f.Id == second[1].FormulaID).Nodes[0].Alias);
+			Assert.True(m_Mainframe.RTFormulaDB.TryGetScalarValue(second[1].FormulaID, out value));
+			Assert.Equal(10.0, value);
+		}
+
+		[Fact]
 		public void Functions_AddFilterAndCycleFunctionOnCycleSource_Deploy()
 		{
 			RTFormula add = Set(1, "A", "add(Ch1; 10)");

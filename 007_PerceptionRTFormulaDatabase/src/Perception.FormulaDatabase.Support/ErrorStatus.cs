@@ -1,7 +1,8 @@
 namespace Perception.FormulaDatabase.Support
 {
 	/// <summary>
-	/// Severity of a formula error. The parser's names for an error are one value.
+	/// Severity of a formula error. A formula waiting for a source of an argument's name has a status of its own;
+	/// the parser's other names for an error are one value.
 	/// </summary>
 	public enum ErrorStatus
 	{
@@ -10,7 +11,7 @@ namespace Perception.FormulaDatabase.Support
 		Error = 2,
 		ERROR = Error,
 		FORMULA_SYNTAX_ERROR = Error,
-		FORMULA_SOURCE_ERROR = Error,
+		FORMULA_SOURCE_ERROR = 3,
 		Functionelement_invalid = Error,
 	}
 }

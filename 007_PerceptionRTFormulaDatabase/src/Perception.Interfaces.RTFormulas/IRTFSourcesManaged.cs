@@ -7,7 +7,7 @@ namespace Perception.Interfaces.RTFormulas
 	/// </summary>
 	public interface IRTFSourcesManaged
 	{
-		/// <summary>The entry of this name, or null.</summary>
+		/// <summary>The entry of this name, with no Source until a source of that name appears; null for no name.</summary>
 		IRTFSourceEntryManaged this[string name] { get; }
 
 		void MakeValidName(ref string name, RTFSourcesValidateName flags);
