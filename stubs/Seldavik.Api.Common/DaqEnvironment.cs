@@ -1,5 +1,5 @@
 // Stand-in for the vendor's Common API (Seldavik.Api.Common): the environment, one per process, that scans and connects
-// devices through the device plug-ins found beside this assembly (Seldavik.Api.Common.*.dll).
+// devices through the device plug-ins found beside this assembly (Seldavik.Custom.*.dll).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +22,7 @@ namespace Seldavik.Api.Common
         {
             // CodeBase: where the assembly was loaded from, also when it runs from a shadow copy.
             string folder = Path.GetDirectoryName(new Uri(typeof(DaqEnvironment).Assembly.CodeBase).LocalPath);
-            m_Plugins = Directory.GetFiles(folder, "Seldavik.Api.Common.*.dll").OrderBy(file => file, StringComparer.Ordinal)
+            m_Plugins = Directory.GetFiles(folder, "Seldavik.Custom.*.dll").OrderBy(file => file, StringComparer.Ordinal)
                 .SelectMany(file => Assembly.LoadFrom(file).GetExportedTypes())
                 .Where(type => typeof(IDevicePlugin).IsAssignableFrom(type) && !type.IsAbstract)
                 .Select(type => (IDevicePlugin)Activator.CreateInstance(type)).ToList();

@@ -1,5 +1,5 @@
 // Stand-in for the vendor's Common API (Seldavik.Api.Common.Core.DllInterfacing): the contract between the API and the
-// device plug-in assemblies it loads (Seldavik.Api.Common.*.dll beside it, one public IDevicePlugin class each).
+// device plug-in assemblies it loads (Seldavik.Custom.*.dll beside it, one public IDevicePlugin class each).
 using System;
 using System.Collections.Generic;
 using Seldavik.Api.Common.Entities;

@@ -9,19 +9,9 @@ namespace Seldavik.Api.Common.Core.Streaming
     {
         static int s_LastID;
 
-        [ThreadStatic]
-        static int t_LastID;
-
         public static int NewID()
         {
-            t_LastID = Interlocked.Increment(ref s_LastID);
-            return t_LastID;
-        }
-
-        /// <summary>The ID NewID last handed out on this thread (so a host can read the session a plug-in's class opened).</summary>
-        public static int LastID
-        {
-            get { return t_LastID; }
+            return Interlocked.Increment(ref s_LastID);
         }
     }
 }

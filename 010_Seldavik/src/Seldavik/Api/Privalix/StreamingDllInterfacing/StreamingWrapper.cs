@@ -313,6 +313,27 @@ namespace Seldavik.Api.Privalix.StreamingDllInterfacing
     }
 
     /// <summary>
+    /// Reads the measurements of a signal that arrived since the last read.
+    /// </summary>
+    /// <param name="sessionID">The session ID.</param>
+    /// <param name="devId">The device ID.</param>
+    /// <param name="sigId">The index of the signal.</param>
+    /// <param name="values">The values.</param>
+    /// <param name="requestedNumValues">The number of values requested.</param>
+    /// <param name="numValuesRead">The number of values read.</param>
+    /// <exception cref="Seldavik.Api.Common.Exceptions.StreamingInvalidDataException">Streaming error code {0}: The measurements cannot be read for device {1}, signal {2}</exception>
+    internal static void ReadSessionDeviceSignalMeasurements(int sessionID, int devId, int sigId, double[] values, uint requestedNumValues, out uint numValuesRead)
+    {
+      int result = NativeMethods.SELDAVIK_Stream_ReadSessionDeviceSignalMeasurements(sessionID, devId, sigId, values, requestedNumValues, out numValuesRead);
+      LogResult(result);
+
+      if (result != SUCCESS)
+      {
+        throw new StreamingInvalidDataException(string.Format("Streaming error code {0}: The measurements cannot be read for device {1}, signal {2}", result, devId, sigId));
+      }
+    }
+
+    /// <summary>
     /// Returns the last streaming errors text.
     /// </summary>
     /// <param name="sessionID">The session ID.</param>

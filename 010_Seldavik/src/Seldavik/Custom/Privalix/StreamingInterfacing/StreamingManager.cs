@@ -123,13 +123,14 @@ namespace Seldavik.Custom.Privalix.StreamingInterfacing
             }
 
             int deviceId = device.StreamingUniqueID;
+            double initialSampleRate = 0;
 
             for (int index = 0; index < signals.Count; ++index)
             {
                 int signalId = index;
                 string signalPath = signals[index].GetUniqueID();
 
-                StreamingWrapper.InitSessionDeviceGroupSignal(this._sessionID, deviceId, signalId, signalPath, (double)signals[index].SampleRate, false);
+                StreamingWrapper.InitSessionDeviceGroupSignal(this._sessionID, deviceId, signalId, signalPath, initialSampleRate, false);
             }
 
         }
@@ -171,6 +172,17 @@ namespace Seldavik.Custom.Privalix.StreamingInterfacing
         internal bool StopStreaming(PrivalixDevice device)
         {
             return StreamingWrapper.StopSessionDevice(this._sessionID, device.StreamingUniqueID);
+        }
+
+        /// <summary>
+        /// Copies the measurements of a registered signal that arrived since the last read and returns their number.
+        /// </summary>
+        internal int ReadMeasurements(PrivalixDevice device, int signalIndex, double[] values)
+        {
+            uint valuesRead;
+            uint requested = (uint)Math.Min(values.Length, MAX_MEASUREMENT_VALUES_PER_CALL);
+            StreamingWrapper.ReadSessionDeviceSignalMeasurements(this._sessionID, device.StreamingUniqueID, signalIndex, values, requested, out valuesRead);
+            return (int)valuesRead;
         }
 
         internal string GetLastErrorText(PrivalixDevice device)

@@ -1,35 +1,39 @@
-// Stand-in for the Common API's hosting of its Privalix gateway plug-in (Seldavik.Custom.Privalix, whose own classes do
-// the work). Scan reads every gateway configuration file (*.xml) of the folder the environment variable
-// SELDAVIK_DRIVER_CONFIGURATION_FOLDER names (else of ConfigurationParser.DriverInformationFolder) and builds each
-// gateway's signal list; a gateway the streaming library can't connect is reported and left out.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Perception.Win32;
+
 using Seldavik.Api.Common.Core.DllInterfacing;
-using Seldavik.Api.Common.Core.Streaming;
 using Seldavik.Api.Common.Entities;
 using Seldavik.Api.Common.Entities.ConnectionInfos;
 using Seldavik.Api.Common.Entities.Problems;
 using Seldavik.Api.Common.Entities.Signals;
-using Seldavik.Api.Common.Exceptions;
-using Seldavik.Custom.Privalix;
 using Seldavik.Custom.Privalix.Helpers;
 using Seldavik.Custom.Privalix.HardwareModel;
 using Seldavik.Custom.Privalix.StreamingInterfacing;
 
-namespace Seldavik.Api.Common.Privalix
+using Perception.Win32;
+
+namespace Seldavik.Custom.Privalix
 {
+    /// <summary>
+    /// The Common API's device plug-in for Privalix gateways. Scan reads every gateway configuration file (*.xml) of the
+    /// folder SELDAVIK_DRIVER_CONFIGURATION_FOLDER names (else of ConfigurationParser.DriverInformationFolder) and builds
+    /// each gateway's signal list; a gateway that can't be connected for streaming is reported and left out.
+    /// </summary>
     public class PrivalixPlugin : IDevicePlugin
     {
         public const string ConfigurationFolderVariable = "SELDAVIK_DRIVER_CONFIGURATION_FOLDER";
 
-        /// <summary>In ms.</summary>
-        const int DataFetchingInterval = 100;
+        /// <summary>
+        /// In ms
+        /// </summary>
+        private const int DATA_FETCHING_INTERVAL = 100;
 
-        /// <summary>The sessions of the connected gateways, by unique ID.</summary>
-        readonly Dictionary<string, StreamingManager> m_Connections = new Dictionary<string, StreamingManager>();
+        /// <summary>
+        /// The sessions of the connected gateways, by unique ID
+        /// </summary>
+        private readonly Dictionary<string, StreamingManager> _connections = new Dictionary<string, StreamingManager>();
 
         public List<Device> Scan()
         {
@@ -76,13 +80,13 @@ namespace Seldavik.Api.Common.Privalix
         public void Connect(Device device, List<Problem> problems)
         {
             PrivalixDevice gateway = (PrivalixDevice)device;
-            StreamingManager manager = new StreamingManager(DataFetchingInterval);
+            StreamingManager manager = new StreamingManager(DATA_FETCHING_INTERVAL);
             try
             {
                 manager.Connect(gateway);
                 manager.WaitUntilStreamingIsInitialized(gateway);
                 Disconnect(device);
-                m_Connections[device.GetUniqueID()] = manager;
+                this._connections[device.GetUniqueID()] = manager;
             }
             catch (Exception ex)
             {
@@ -94,9 +98,9 @@ namespace Seldavik.Api.Common.Privalix
         public void Disconnect(Device device)
         {
             StreamingManager manager;
-            if (m_Connections.TryGetValue(device.GetUniqueID(), out manager))
+            if (this._connections.TryGetValue(device.GetUniqueID(), out manager))
             {
-                m_Connections.Remove(device.GetUniqueID());
+                this._connections.Remove(device.GetUniqueID());
                 manager.Disconnect((PrivalixDevice)device);
                 manager.Dispose();
             }
@@ -109,57 +113,51 @@ namespace Seldavik.Api.Common.Privalix
 
         public void Dispose()
         {
-            foreach (StreamingManager manager in m_Connections.Values)
+            foreach (StreamingManager manager in this._connections.Values)
             {
                 manager.Dispose();
             }
-            m_Connections.Clear();
+            this._connections.Clear();
             StreamingManager.Exit();
         }
 
-        /// <summary>A streaming session of its own for one measurement of a gateway.</summary>
-        class PrivalixStream : IDeviceStream
+        /// <summary>
+        /// A streaming session of its own for one measurement of a gateway
+        /// </summary>
+        private class PrivalixStream : IDeviceStream
         {
-            readonly PrivalixDevice m_Device;
-            readonly StreamingManager m_Manager;
-            readonly int m_nSessionID;
+            private readonly PrivalixDevice _device;
+            private readonly StreamingManager _manager;
 
             public PrivalixStream(PrivalixDevice device, List<PrivalixSignal> signals, int timeout)
             {
-                m_Device = device;
-                m_Manager = new StreamingManager(DataFetchingInterval);
-                m_nSessionID = StreamingIDGenerator.LastID;
+                this._device = device;
+                this._manager = new StreamingManager(DATA_FETCHING_INTERVAL);
                 try
                 {
-                    m_Manager.Connect(device);
-                    m_Manager.WaitUntilStreamingIsInitialized(device);
-                    m_Manager.RegisterSignals(device, signals);
-                    m_Manager.StartStreaming(device, timeout);
-                    m_Manager.WaitUntilStreamingIsRunning(device);
+                    this._manager.Connect(device);
+                    this._manager.WaitUntilStreamingIsInitialized(device);
+                    this._manager.RegisterSignals(device, signals);
+                    this._manager.StartStreaming(device, timeout);
+                    this._manager.WaitUntilStreamingIsRunning(device);
                 }
                 catch
                 {
-                    m_Manager.Dispose();
+                    this._manager.Dispose();
                     throw;
                 }
             }
 
             public int Read(int signalIndex, double[] buffer)
             {
-                uint nRead;
-                int result = Seldavik.Custom.Privalix.StreamingInterfacing.NativeMethods.SELDAVIK_Stream_ReadSessionDeviceSignalMeasurements(m_nSessionID, m_Device.StreamingUniqueID, signalIndex, buffer, (uint)buffer.Length, out nRead);
-                if (result != 0)
-                {
-                    throw new StreamingInvalidDataException(string.Format("Streaming error code {0}: {1}", result, m_Manager.GetLastErrorText(m_Device)));
-                }
-                return (int)nRead;
+                return this._manager.ReadMeasurements(this._device, signalIndex, buffer);
             }
 
             public void Dispose()
             {
-                m_Manager.StopStreaming(m_Device);
-                m_Manager.Disconnect(m_Device);
-                m_Manager.Dispose();
+                this._manager.StopStreaming(this._device);
+                this._manager.Disconnect(this._device);
+                this._manager.Dispose();
             }
         }
     }
