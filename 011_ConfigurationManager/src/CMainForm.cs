@@ -801,7 +801,7 @@ namespace ConfigurationManager
                 MenuItem source = menuItemRecentOpened.MenuItems[nPos];
                 MenuItem dest = menuItemRecentOpened.MenuItems[nPos - 1];
                 // A slot above with no tag is not copied, so the lower slot keeps its own entry.
-                if (dest.Tag != null)
+                if (!string.IsNullOrEmpty(dest.Tag as string))
                 {
                     source.Tag = dest.Tag;
                     // The label is rebuilt with the new one-based number, nPos + 1.

@@ -336,18 +336,34 @@ namespace ConfigurationManager
         }
 
         /// <summary>
-        /// Edits the mainframe in MainframeSelect; its type stays. An IP address that another
-        /// mainframe already uses is refused and the previous one kept.
+        /// Edits the mainframe in MainframeSelect; its type stays. A name or serial number that
+        /// another mainframe already holds is refused as Configuration.MainframeExists refuses it,
+        /// and so is an IP address that another mainframe already uses; the previous ones are kept.
         /// </summary>
         internal void EditMainframe()
         {
             if (!CheckNotRunning())
                 return;
             string strIPAddress = m_Mainframe.IPAddress;
+            string strName = m_Mainframe.NetworkName;
+            string strSerialNumber = m_Mainframe.SerialNumber;
             using (MainframeSelect dlg = new MainframeSelect(m_Mainframe, false))
             {
                 if (dlg.ShowDialog(this) == DialogResult.Cancel)
                     return;
+            }
+
+            Configuration others = new Configuration();
+            foreach (Form form in m_MainForm.MdiChildren)
+            {
+                MainframeWindow other = form as MainframeWindow;
+                if (other != null && other != this)
+                    others.AddMainframe(other.m_Mainframe);
+            }
+            if (others.MainframeExists(m_Mainframe))
+            {
+                m_Mainframe.NetworkName = strName;
+                m_Mainframe.SerialNumber = strSerialNumber;
             }
 
             foreach (Form form in m_MainForm.MdiChildren)

@@ -1,8 +1,7 @@
 // Stand-in for the front-panel COM server "OfflineSetupFPServer.exe" (type library percExeServers).
 // There is no COM here: Perception.Win32.Ole32.CoCreateExecutableComObject creates CFPServerClass
-// directly. The server keeps the front-panel texts by ID; Reset blanks them all, as the program asks
-// when it starts and when it ends.
-using System.Collections.Generic;
+// directly. No front panel shows here, so the server holds no texts and Reset, which the program asks
+// for when it starts and when it ends, has nothing to blank.
 using System.Runtime.InteropServices;
 
 namespace percExeServers
@@ -41,11 +40,8 @@ namespace percExeServers
 	/// </summary>
 	public class CFPServerClass : CFPServer
 	{
-		private readonly Dictionary<string, string> m_Texts = new Dictionary<string, string>();
-
 		public void Reset()
 		{
-			m_Texts.Clear();
 		}
 	}
 }

@@ -230,6 +230,36 @@ namespace ConfigurationManager.Tests
 		}
 
 		[Fact]
+		public void EditMainframeRefusesAnotherMainframesNameOrSerial()
+		{
+			string file = m_Fixture.Write("duplicate.pofflineconfig");
+			Ui.Run(() =>
+			{
+				Func<Form, DialogResult> name = f =>
+				{
+					Ui.Find<TextBox>(f, "textBoxName").Text = "portable";
+					return DialogResult.OK;
+				};
+				Func<Form, DialogResult> serial = f =>
+				{
+					Ui.Find<TextBox>(f, "textBoxName").Text = "Tall";
+					Ui.Find<TextBox>(f, "textBoxSerial").Text = "SN2002";
+					return DialogResult.OK;
+				};
+				using (var answers = new Answers(name, f => DialogResult.OK, serial, f => DialogResult.OK))
+				using (CMainForm form = Start(file))
+				{
+					MainframeWindow tower = Window(form, "Tower");
+					tower.EditMainframe();
+					Assert.Contains("A mainframe named portable already exists", answers.Texts[1]);
+					tower.EditMainframe();
+					Assert.Contains("Mainframe Portable already has the serial number SN2002", answers.Texts[3]);
+					Assert.Equal(new[] { "Tower", "SN1001", "Tower" }, new[] { tower.Mainframe.NetworkName, tower.Mainframe.SerialNumber, tower.Text });
+				}
+			});
+		}
+
+		[Fact]
 		public void PowerOnRefusesEditsAndPowerOffAsks()
 		{
 			string file = m_Fixture.Write("power.pofflineconfig");

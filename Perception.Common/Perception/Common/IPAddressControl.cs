@@ -5,13 +5,14 @@ using System.Windows.Forms;
 namespace Perception.Common
 {
 	/// <summary>
-	/// Edit box for a dotted IPv4 address: four fields of up to three digits. Typing a dot moves to
-	/// the next field. Text gives and takes the address as "a.b.c.d".
+	/// Edit box for a dotted IPv4 address: four fields of 0 to 255 (a larger number becomes 255). Typing
+	/// a dot moves to the next field. Text gives and takes the address as "a.b.c.d"; an empty field is 0.
 	/// </summary>
 	public class IPAddressControl : UserControl
 	{
 		private const int FIELD_COUNT = 4;
 		private const int DOT_WIDTH = 6;
+		private const int FIELD_MAX = 255;
 
 		private readonly TextBox[] m_Fields = new TextBox[FIELD_COUNT];
 		private readonly Label[] m_Dots = new Label[FIELD_COUNT - 1];
@@ -50,7 +51,7 @@ namespace Perception.Common
 		[System.ComponentModel.Browsable(true)]
 		public override string Text
 		{
-			get { return string.Join(".", Array.ConvertAll(m_Fields, t => t.Text)); }
+			get { return string.Join(".", Array.ConvertAll(m_Fields, t => FieldValue(t).ToString())); }
 			set
 			{
 				string[] parts = (value ?? string.Empty).Split('.');
@@ -115,8 +116,22 @@ namespace Perception.Common
 			}
 		}
 
+		private static int FieldValue(TextBox textBox)
+		{
+			int value;
+			return int.TryParse(textBox.Text, out value) ? Math.Min(value, FIELD_MAX) : 0;
+		}
+
 		private void Field_TextChanged(object sender, EventArgs e)
 		{
+			TextBox textBox = (TextBox)sender;
+			int value;
+			if (int.TryParse(textBox.Text, out value) && value > FIELD_MAX)
+			{
+				textBox.Text = FIELD_MAX.ToString();
+				textBox.SelectionStart = textBox.Text.Length;
+				return;
+			}
 			OnTextChanged(EventArgs.Empty);
 		}
 	}
