@@ -366,14 +366,11 @@ namespace ConfigurationManager
                 m_Mainframe.SerialNumber = strSerialNumber;
             }
 
-            foreach (Form form in m_MainForm.MdiChildren)
+            foreach (Mainframe other in others.Mainframes)
             {
-                MainframeWindow other = form as MainframeWindow;
-                if (other == null || other == this)
-                    continue;
-                if (m_Mainframe.DHCP == 0 && other.m_Mainframe.DHCP == 0 && m_Mainframe.IPAddress == other.m_Mainframe.IPAddress)
+                if (m_Mainframe.DHCP == 0 && other.DHCP == 0 && m_Mainframe.IPAddress == other.IPAddress)
                 {
-                    string strMessage = string.Format(ConfigurationManager.Properties.Resources.IDS_MESSAGE_DUPLICATED_IP, m_Mainframe.IPAddress, other.m_Mainframe.NetworkName, Environment.NewLine);
+                    string strMessage = string.Format(ConfigurationManager.Properties.Resources.IDS_MESSAGE_DUPLICATED_IP, m_Mainframe.IPAddress, other.NetworkName, Environment.NewLine);
                     PerceptionMessageBox.Show(strMessage, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     m_Mainframe.IPAddress = strIPAddress;
                     break;

@@ -1,6 +1,5 @@
 // Stand-in for the vendor's Common API (Seldavik.Api.Common.Core.Streaming): hands out the session IDs of the native
 // streaming library, unique in the process.
-using System;
 using System.Threading;
 
 namespace Seldavik.Api.Common.Core.Streaming
