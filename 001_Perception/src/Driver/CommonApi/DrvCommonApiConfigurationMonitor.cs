@@ -154,6 +154,7 @@ namespace Perception.Driver.CommonApi
             catch (Exception exc)
             {
                 percLib32.PERC_ASSERT_FAILURE_EXCEPTION(exc);
+                return oldLstMainframes;
             }
 
             return lstNewScannedMFs;
