@@ -60,7 +60,8 @@ namespace ValvaTia
         {
             get
             {
-                Convert.ToInt32("");
+                int featurePreview;
+                int.TryParse("", out featurePreview);
                 return false;
             }
 
