@@ -46,6 +46,7 @@ namespace Recording.Tests
 			}, reader.ChannelHeaderInfos.Select(Header));
 			Assert.Equal(new[] { 100.0, 100.01, 100.02, 100.03 }, Read(reader, 0));
 			Assert.Equal(new[] { 1.5, 2.5, 3.5, 4.5 }, Read(reader, 1));
+			Assert.Equal(new[] { 2.5, 3.5, 4.5 }, Read(reader, 1, 2));
 			Assert.Equal(new[] { 0.25, 0.5, 0.75, 1.0 }, Read(reader, 2));
 			Assert.Equal(new[] { -10.0, 10.0 }, Read(reader, 3).Take(2));
 		}

@@ -846,18 +846,18 @@ namespace NorroRix
                 // check parameters NoOfValues and FirstValueIndex
                 if (NoOfValues < 1)
                 {
-                    // set result array size
-                    readData = new cWaveFormData(this._channelHeaderInfos[currChannelArrayIndex].HeaderData.ChannelLength);
                     if (this._channelHeaderInfos[currChannelArrayIndex].HeaderData.ExtendedChannelHeader.ExportFormat == (int)enumCatmanBinaryExportFormat.INTEGER_2_BYTE)
                     {
                         // read to the end of data block
-                        dataBlockSize = this._channelHeaderInfos[currChannelArrayIndex].DataBlockInfo.ChannelDataBlockSize - 2 * sizeof(Double);
+                        dataBlockSize = this._channelHeaderInfos[currChannelArrayIndex].DataBlockInfo.ChannelDataBlockSize - startSkipPosition;
                     }
                     else
                     {
                         // read to the end of data block
-                        dataBlockSize = this._channelHeaderInfos[currChannelArrayIndex].DataBlockInfo.ChannelDataBlockSize;
+                        dataBlockSize = this._channelHeaderInfos[currChannelArrayIndex].DataBlockInfo.ChannelDataBlockSize - startSkipPosition;
                     }
+                    // set result array size
+                    readData = new cWaveFormData(dataBlockSize / this._channelHeaderInfos[currChannelArrayIndex].DataBlockInfo.ChannelDataTypeByteLength);
                 }
                 else
                 {
@@ -997,7 +997,7 @@ namespace NorroRix
                 fileStream.Read(buffer, 0, 4);
                 globalSection.NoOfChans = BitConverter.ToInt32(buffer, 0);
                 CheckBlockSize(fileStream, globalSection.NoOfChans);
-                if (_fileID > 5056)
+                if (_fileID >= 5056)
                 {
                     buffer = new byte[4];
                     // read the data offset
@@ -1728,7 +1728,8 @@ namespace NorroRix
                     // set channel time and channel ID for Perception data format, if wave form channel and time channel sample rates are equal.
                     if (timeChannelID >= 0)
                     {
-                        if (ReadWaveFormData(out cWaveFormData timeChanData, timeChannelID, 1, 1) == 0)
+                        if (((m_currFileFormat != enumFileFormat.catmanBinaryFormat) || (this._channelHeaderInfos[timeChannelID].HeaderData.ChannelLength > 0))
+                            && (ReadWaveFormData(out cWaveFormData timeChanData, timeChannelID, 1, 1) == 0) && (timeChanData.Values.Length > 0))
                         {
                             currChanHeaderInfo.PerceptionHeader.dX0 = timeChanData.Values[0];
                             currChanHeaderInfo.PerceptionHeader.TimeChannelID = timeChannelID;
