@@ -82,6 +82,8 @@ namespace Recording.Tests
 			Assert.Equal(new[] { 10.0, 16384 * 20.0 / 32767 - 10, 8192 * 20.0 / 32767 - 10 }, Read(reader, 3, 2, 5));
 			reader.ReadWaveFormData(out cWaveFormData int16, 3, 3, 1);
 			Assert.Equal((-10.0, 10.0), (int16.MinValue, int16.MaxValue));
+			var set = new cWaveFormData(2) { Values = { [0] = 1, [1] = 3 }, MinValue = -5 };
+			Assert.Equal((-5.0, 3.0), (set.MinValue, set.MaxValue));
 			Assert.Throws<ReadBinaryFileException>(() => reader.ReadWaveFormData(out cWaveFormData none, 3, 5, 1));
 
 			// online: an incomplete block ends the data; a part read is cut at the values there are

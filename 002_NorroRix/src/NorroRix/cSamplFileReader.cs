@@ -65,16 +65,21 @@ namespace NorroRix
     {
       if (System.Double.IsNaN(min) || System.Double.IsNaN(max))
       {
-        min = Values[0];
-        max = Values[0];
+        double lo = Values[0];
+        double hi = Values[0];
 
         for (int i = 1; i < Values.Length; ++i)
         {
-          if (Values[i] < min)
-            min = Values[i];
-          else if (Values[i] > max)
-            max = Values[i];
+          if (Values[i] < lo)
+            lo = Values[i];
+          else if (Values[i] > hi)
+            hi = Values[i];
         }
+
+        if (System.Double.IsNaN(min))
+          min = lo;
+        if (System.Double.IsNaN(max))
+          max = hi;
       }
     }
   }
