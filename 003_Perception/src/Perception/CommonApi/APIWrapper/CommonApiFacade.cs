@@ -133,7 +133,10 @@ namespace Perception.CommonApi.APIWrapper
             if (disposing)
             {
                 // release managed resource handled by .NET garbage collector
-                _daqMeasurement.Dispose();
+                if (_daqMeasurement != null)
+                {
+                    _daqMeasurement.Dispose();
+                }
                 _daqEnvironment.Dispose();
                 _daqMeasurement = null;
                 _daqEnvironment = null;
