@@ -117,9 +117,8 @@ namespace Perception.CommonApi.APIWrapper
             {
                 using (APILockingHelper.Lock)
                 {
-                    // Valid only for devices whose ConnectionInfo is an EthernetConnectionInfo;
-                    // for any other kind the as-cast yields null.
-                    return (_device.ConnectionInfo as EthernetConnectionInfo).IpAddress;
+                    EthernetConnectionInfo ethernetInfo = _device.ConnectionInfo as EthernetConnectionInfo;
+                    return ethernetInfo != null ? ethernetInfo.IpAddress : null;
                 }
             }
         }
@@ -130,7 +129,8 @@ namespace Perception.CommonApi.APIWrapper
             {
                 using (APILockingHelper.Lock)
                 {
-                    return (_device.ConnectionInfo as EthernetConnectionInfo).Port;
+                    EthernetConnectionInfo ethernetInfo = _device.ConnectionInfo as EthernetConnectionInfo;
+                    return ethernetInfo != null ? ethernetInfo.Port : 0;
                 }
             }
         }
