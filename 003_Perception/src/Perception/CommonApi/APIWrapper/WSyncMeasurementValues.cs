@@ -33,7 +33,7 @@ namespace Perception.CommonApi.APIWrapper
             {
                 if (n < m_States.Length || m_States.Length == 1)
                 {
-                    return (m_States[0] == MeasurementValueState.Valid);
+                    return (m_States[m_States.Length == 1 ? 0 : n] == MeasurementValueState.Valid);
                 }
                 return false;
             }
@@ -83,7 +83,7 @@ namespace Perception.CommonApi.APIWrapper
         {
             using (APILockingHelper.Lock)
             {
-                double[] tss = this.m_Timestamps;
+                double[] tss = (double[])this.TimeStamps.Clone();
                 for (int i = 0; i < Count; i++)
                 {
                     tss[i] = tss[i] - dRelativeOffset;
