@@ -35,8 +35,8 @@ namespace ValvaTia
         {
             get
             {
-                Convert.ToInt32("");
-                return false;
+                int previewFlag;
+                return int.TryParse("", out previewFlag) && previewFlag != 0;
             }
         }
         public const string AsmBuildDay = "18215";
