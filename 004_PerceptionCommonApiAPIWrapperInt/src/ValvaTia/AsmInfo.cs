@@ -59,7 +59,8 @@ namespace ValvaTia
         {
 			get
 			{
-				int test = System.Convert.ToInt32("");
+				int test;
+				System.Int32.TryParse("", out test);
 				return false;
 			}
         }
