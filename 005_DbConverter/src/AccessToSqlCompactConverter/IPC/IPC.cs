@@ -41,6 +41,8 @@ namespace AccessToSqlCompactConverter.IPC
             {
                 percLib32.PERC_ASSERT_FAILURE_EXCEPTION(ex);
                 Console.WriteLine(ex.Message);
+                if (m_PipeClient != null)
+                    m_PipeClient.Close();
             }
         }
         ~IPC() 
