@@ -5,7 +5,7 @@
  * and walks the giving groups, inserting each one and the sensors that belong to it. Because the
  * copy assigns new identity values, each new group index is pushed into the in-memory child groups
  * and into the inserted sensors. Failures are caught, reported through MergeError, and the merge
- * goes on.
+ * goes on, except that a giving database that cannot be loaded ends the merge.
  */
 using System;
 using System.IO;
@@ -59,6 +59,8 @@ namespace DatabaseMerging
             // The giving database is read fully into memory, with Groups ordered by ParentIndex.
             // All later lookups and ParentIndex rewrites work on this DataSet, not on the file.
             d = LoadDatabase(m_MergeDatabase);
+            if (d.Tables["Groups"] == null || d.Tables["SenPara"] == null)
+                return;
 
             // Columns must exist in the receiving copy before any row is inserted, because
             // InsertRow names every column of the giving table.
@@ -70,6 +72,7 @@ namespace DatabaseMerging
             // the new parent when its own turn comes. Every sensor whose GroupIndex is 5 is
             // inserted and then updated to GroupIndex 42. A child group is remapped only if its
             // parent is processed before it.
+            HashSet<DataRow> remappedGroups = new HashSet<DataRow>();
             foreach (DataRow groupsRow in d.Tables["Groups"].Rows)
             {
                 // add group to main database
@@ -77,8 +80,11 @@ namespace DatabaseMerging
 
                 foreach (DataRow groupRowObj in d.Tables["Groups"].Rows)
                 {
-                    if (groupRowObj["ParentIndex"].Equals(groupsRow["GroupIndex"]))
+                    if (!remappedGroups.Contains(groupRowObj) && groupRowObj["ParentIndex"].Equals(groupsRow["GroupIndex"]))
+                    {
                         groupRowObj["ParentIndex"] = rowIndex;
+                        remappedGroups.Add(groupRowObj);
+                    }
                 }
                 foreach (DataRow sensorRow in d.Tables["SenPara"].Rows)
                 {
@@ -91,7 +97,8 @@ namespace DatabaseMerging
             }
             // Only the temp copy of the giving database is removed; the "_merged" copy is the
             // result.
-            DeleteDb(copyMergeDatabase);
+            if (!copyMergeDatabase.Equals(MergeDatabase))
+                DeleteDb(copyMergeDatabase);
 
             // Raised even when some steps reported errors, so this event alone does not tell
             // success from partial failure.
@@ -357,7 +364,8 @@ namespace DatabaseMerging
         /// Adds to the first database's table every column found only in the second database's
         /// table, mapping the .NET type to a SQL type. Boolean becomes BIT with default 0 unless
         /// the column has its own default, and Byte becomes TINYINT. Byte[] becomes IMAGE, and Char
-        /// and String become NVARCHAR with the length when known. All numeric types become INT, and
+        /// and String become NVARCHAR with the length when known. Decimal, Double and Single become
+        /// FLOAT, other numeric types become INT, and
         /// DateTime and TimeSpan become DATETIME. Columns of other types are not altered. Blank
         /// arguments return an empty list; otherwise the list holds one line of text per new
         /// column.
@@ -447,6 +455,13 @@ namespace DatabaseMerging
                             case "System.Decimal":
                             case "System.Double":
                             case "System.Single":
+                                alterSql += "FLOAT ";
+
+                                if (!string.IsNullOrWhiteSpace(AnalysisCol.DefaultValue.ToString()))
+                                {
+                                    alterSql += "DEFAULT " + AnalysisCol.DefaultValue.ToString();
+                                }
+                                break;
                             case "System.SByte":
                             case "System.Int16":
                             case "System.Int32":
