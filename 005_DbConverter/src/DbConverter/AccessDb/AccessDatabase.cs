@@ -142,6 +142,7 @@ namespace DbConverter.AccessDb
                
             }
             catch (OleDbException e) {
+                if (ErrorReceivingSchema != null)
                 ErrorReceivingSchema(this, table.GetName(), "Error receiving schema: Message is " + e.Message + " " + comStr); 
             }
         }
@@ -151,6 +152,8 @@ namespace DbConverter.AccessDb
             string tableName = accessTable.GetName();
 
             OleDbConnection conn = GetConnection();
+            try
+            {
             conn.Open(); 
             List<object> keys = GetKeys(conn, tableName); 
             Dictionary<string, object> defaults = GetDefaults(conn, tableName);
@@ -205,6 +208,11 @@ namespace DbConverter.AccessDb
                 }
                 newRow.AddColumn(newColumn);
             }
+            }
+            finally
+            {
+                conn.Close();
+            }
 
            
            
@@ -224,10 +232,14 @@ namespace DbConverter.AccessDb
             }
             catch (OleDbException e)
             {
+                if (ErrorReceivingSchema != null)
                 ErrorReceivingSchema(this, tableName, "Error receiving defaults: Message is " + e.Message);
             }
 
 
+
+            if (table == null)
+                return;
 
             for (int i = 0; i < table.Rows.Count; i++)
             {
@@ -260,6 +272,7 @@ namespace DbConverter.AccessDb
             }
             catch (OleDbException e)
             {
+                if (ErrorReceivingSchema != null)
                 ErrorReceivingSchema(this, tableName, "Error receiving keys: Message is " + e.Message);
                 throw;
             }
@@ -290,6 +303,7 @@ namespace DbConverter.AccessDb
             }
             catch (OleDbException e)
             {
+                if (ErrorReceivingSchema != null)
                 ErrorReceivingSchema(this, tableName, "Error receiving defaults: Message is " + e.Message);
                 throw;
             }
@@ -320,6 +334,7 @@ namespace DbConverter.AccessDb
             }
             catch (OleDbException e)
             {
+                if (ErrorReceivingSchema != null)
                 ErrorReceivingSchema(this, tableName, "Error receiving defaults: Message is " + e.Message);
                 throw;
             }
@@ -364,6 +379,7 @@ namespace DbConverter.AccessDb
                 TableDataReceived(this, table.GetName(), "nr of rows: " + dataTable.Rows.Count); 
             }
             catch (OleDbException e) {
+                if (ErrorReceivingData != null)
                 ErrorReceivingData(this, table.GetName(), e.Message);
             }
 
