@@ -31,6 +31,10 @@ namespace DbConverter.AccessToSqlCompactConverter
                  
             if (File.Exists(m_Path))
             {
+                if (ConversionFinished != null)
+                {
+                    ConversionFinished(this, false);
+                }
                 return;
             }
 
