@@ -73,7 +73,7 @@ namespace System.Data.SqlServerCe
 		}
 	}
 
-	public class SqlCeEngine
+	public class SqlCeEngine : IDisposable
 	{
 		private readonly string m_Path;
 
@@ -97,6 +97,10 @@ namespace System.Data.SqlServerCe
 			{
 				throw new SqlCeException(e.Message, e);
 			}
+		}
+
+		public void Dispose()
+		{
 		}
 	}
 

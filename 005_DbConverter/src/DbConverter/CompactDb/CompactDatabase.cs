@@ -54,8 +54,10 @@ namespace DbConverter.CompactDb
 
             try
             {
-                SqlCeEngine engine = new SqlCeEngine(connection);
-                engine.CreateDatabase();
+                using (SqlCeEngine engine = new SqlCeEngine(connection))
+                {
+                    engine.CreateDatabase();
+                }
                 if (DatabaseCreated != null)
                 {
                     DatabaseCreated(this, connection);
@@ -155,6 +157,8 @@ namespace DbConverter.CompactDb
 
             SqlCeConnection conn = getConnection();
             conn.Open();
+            try
+            {
             SetIdentityInsert(conn, true, dataTable.TableName);
 
 
@@ -202,8 +206,11 @@ namespace DbConverter.CompactDb
             {
                 TableDataInserted(this, dataTable.TableName);
             }
-
-            conn.Close();
+            }
+            finally
+            {
+                conn.Close();
+            }
         }
 
         private void SetIdentityInsert(SqlCeConnection conn, Boolean toggle, String table)
@@ -230,6 +237,7 @@ namespace DbConverter.CompactDb
             SqlCeConnection conn = getConnection();
             conn.Open();
             String convertquery = "UPDATE [SenPara] SET ElectrUnit = 'mV/V', EngUnit = 'µm/m' WHERE GenericType = 1 and ElectrUnit = 'µm/m' AND EngUnit = '%'";
+            using (conn)
             using(SqlCeCommand ConvertUpdate = new SqlCeCommand(convertquery,conn))
             {
                 try
@@ -265,7 +273,7 @@ namespace DbConverter.CompactDb
             {
                 IColumn column = table.GetRow(index_col).GetColumn(0);
 
-                columnsString += column.ColumnName + " ";
+                columnsString += "[" + column.ColumnName + "] ";
                 columnsString += ConvertToSQLDataType(column) + " ";
 
                 if (column.IsKey)
@@ -280,7 +288,7 @@ namespace DbConverter.CompactDb
 
                 if (column.IsKey == true)
                 {
-                    tempkeys += column.ColumnName + ", ";
+                    tempkeys += "[" + column.ColumnName + "], ";
                 }
 
                 if (index_col != table.GetnumberOfRows() - 1)
@@ -306,7 +314,7 @@ namespace DbConverter.CompactDb
 
             for (int i = 0; i < iTable.GetnumberOfRows(); i++)
             {
-                columns += prefix + iTable.GetRow(i).GetColumn(0).ColumnName;
+                columns += prefix.Length == 0 ? "[" + iTable.GetRow(i).GetColumn(0).ColumnName + "]" : prefix + "p" + i;
                 if (i != iTable.GetnumberOfRows() - 1)
                 {
                     columns += ", ";
