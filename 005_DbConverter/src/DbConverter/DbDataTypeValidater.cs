@@ -217,8 +217,7 @@ namespace DbConverter
                     o = column_metadata.DefaultValue;
                     Changed = true;
                 }
-
-                if (column_metadata.AllowDBNull == false)
+                else if (column_metadata.AllowDBNull == false)
                 {
                     o = 0;
                     Changed = true;
@@ -828,7 +827,7 @@ namespace DbConverter
                     }
                     else
                     {
-                        o = 0;
+                        o = new Byte[0];
                     }
 
                     Changed = true;
