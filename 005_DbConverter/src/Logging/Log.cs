@@ -84,9 +84,11 @@ namespace Logging
         {
             // On .NET Framework ProcessStartInfo uses the shell by default, so a document path
             // opens in its associated program.
-            Process p = new Process();
-            p.StartInfo = new ProcessStartInfo(file, "");
-            p.Start();
+            using (Process p = new Process())
+            {
+                p.StartInfo = new ProcessStartInfo(file, "");
+                p.Start();
+            }
         }
     }
 }
