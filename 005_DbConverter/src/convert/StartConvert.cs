@@ -96,7 +96,7 @@ namespace convert
                 m_Log = new Log(ValidateLogFile(m_Logfile));
             
             // Trim runs before the emptiness test, so a path of only spaces counts as empty.
-            if (!string.IsNullOrEmpty(AccessPath.Trim()))
+            if (!string.IsNullOrEmpty(AccessPath) && !string.IsNullOrEmpty(AccessPath.Trim()))
             {
                 // convert
                 converter = new DbConverter.Dbconverter();
@@ -201,7 +201,6 @@ namespace convert
             converter.GetConvertToDatabase().RowInserted += new RowInsertedHandler(OnRowInserted);
             converter.GetConvertToDatabase().DatabaseCreated += new DatabaseCreatedHandler(OnDatabaseCreated);
             converter.GetConvertToDatabase().TableCreated += new TableCreatedHandler(OnTableCreated);
-            converter.GetConvertToDatabase().ErrorCreatingDatabase += new ErrorCreatingDatabaseHandler(OnErrorCreatingDatabase);
             converter.GetConvertToDatabase().CreationError += new CreationErrorHandler(OnCreationError);
             
             converter.GetConvertFromDatabase().SchemaTableReceived += new SchemaReceivedHandler(OnSchemaTableReceived);
@@ -214,8 +213,9 @@ namespace convert
         }
 
         /// <summary>
-        /// Returns true only when the Access path, compact path and Access provider are all
-        /// non-empty. A blank log file name is turned into null here, which switches logging off.
+        /// Returns true when the Access path, compact path and Access provider are all non-empty,
+        /// or when merging is requested and the compact path and probes path are non-empty. A
+        /// blank log file name is turned into null here, which switches logging off.
         /// </summary>
         bool ValidateValues()
         {
@@ -229,6 +229,8 @@ namespace convert
 
 
             if (!string.IsNullOrEmpty(m_AccessPath) && !string.IsNullOrEmpty(m_CompactPath) && !string.IsNullOrEmpty(m_AccessProvider))
+                ok = true;
+            else if (m_MergeProbes && !string.IsNullOrEmpty(m_CompactPath) && !string.IsNullOrEmpty(m_ProbesPath))
                 ok = true;
             return ok;            
         }
@@ -442,7 +444,7 @@ namespace convert
         void OnTableDataReceived(object sender, string tablename, string msg)
         {
             string message = string.Empty;
-            message = message + "Data of table with name '" + tablename + "' received " + message + Environment.NewLine;
+            message = message + "Data of table with name '" + tablename + "' received " + msg + Environment.NewLine;
             m_IPC.Send(message);
             DoLog(message);
         }
