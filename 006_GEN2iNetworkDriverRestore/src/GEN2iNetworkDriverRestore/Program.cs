@@ -70,7 +70,10 @@ namespace GEN2iNetworkDriverRestore
 					mutex = Mutex.OpenExisting(MUTEX);
 					if (mutex != null)
 					{
-						mutex.WaitOne();
+						if (mutex.WaitOne(0))
+						{
+							mutex.ReleaseMutex();
+						}
 					}
 				}
 				catch
