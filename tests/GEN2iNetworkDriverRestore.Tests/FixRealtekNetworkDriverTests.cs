@@ -25,7 +25,7 @@ namespace GEN2iNetworkDriverRestore.Tests
 			File.Delete(m_File);
 		}
 
-		string Restore(params string[] adapters)
+		string Restore(bool rebooted, params string[] adapters)
 		{
 			File.WriteAllLines(m_File, adapters);
 			TextWriter original = Console.Out;
@@ -33,7 +33,7 @@ namespace GEN2iNetworkDriverRestore.Tests
 			Console.SetOut(output);
 			try
 			{
-				Assert.True(FixRealtekNetworkDriver.Run());
+				Assert.Equal(rebooted, FixRealtekNetworkDriver.Run());
 			}
 			finally
 			{
@@ -47,7 +47,7 @@ namespace GEN2iNetworkDriverRestore.Tests
 		[Fact]
 		public void RestoreInstallsTheHighestDriverAtOrBelowTheLimitAndAsksForReboot()
 		{
-			string output = Restore(Realtek + "|" + Wired + "|8.1.0.2020|7.10.1.2000,7.17.304.2010,8.1.0.2020");
+			string output = Restore(true, Realtek + "|" + Wired + "|8.1.0.2020|7.10.1.2000,7.17.304.2010,8.1.0.2020");
 
 			Assert.Equal("7.17.304.2010", InstalledVersion(0));
 			Assert.Contains("Driver found and installed successfully", output);
@@ -58,16 +58,16 @@ namespace GEN2iNetworkDriverRestore.Tests
 		public void RestoreBranches()
 		{
 			// The adapter at the second location is restored too.
-			Restore(Realtek + "|" + Fixed + "|8.1.0.2020|7.17.304.2010,7.10.1.2000");
+			Restore(true, Realtek + "|" + Fixed + "|8.1.0.2020|7.17.304.2010,7.10.1.2000");
 			Assert.Equal("7.17.304.2010", InstalledVersion(0));
 
-			// A driver already at or below the limit, and another device at the location, are left alone.
-			Restore(Realtek + "|" + Wired + "|7.10.1.2000|7.17.304.2010", @"pci\ven_8086&dev_1533|" + Fixed + "|9.0.0.0|7.17.304.2010");
+			// A driver already at or below the limit, and another device at the location, are left alone, with no reboot.
+			Restore(false, Realtek + "|" + Wired + "|7.10.1.2000|7.17.304.2010", @"pci\ven_8086&dev_1533|" + Fixed + "|9.0.0.0|7.17.304.2010");
 			Assert.Equal("7.10.1.2000", InstalledVersion(0));
 			Assert.Equal("9.0.0.0", InstalledVersion(1));
 
-			// No driver at or below the limit on the system: nothing is installed, and it says so.
-			string output = Restore(Realtek + "|" + Wired + "|8.1.0.2020|8.0.0.1");
+			// No driver at or below the limit on the system: nothing is installed, it says so, and there is no reboot.
+			string output = Restore(false, Realtek + "|" + Wired + "|8.1.0.2020|8.0.0.1");
 			Assert.Equal("8.1.0.2020", InstalledVersion(0));
 			Assert.Contains("Couldn't find a suitable driver", output);
 		}

@@ -75,6 +75,11 @@ namespace PostRestore
       
       SetupDI.SetupDiDestroyDeviceInfoList(hDevInfo);
 
+      if (!bFoundInstalled)
+      {
+        return false;
+      }
+
       Console.WriteLine();
       Console.WriteLine("Your system needs to reboot in order to work with the system.");
       Console.WriteLine();
