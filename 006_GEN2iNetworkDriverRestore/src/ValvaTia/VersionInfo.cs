@@ -30,7 +30,8 @@ namespace ValvaTia
 		{
 			get
 			{
-				Convert.ToInt32(AsmTfsBranch);
+				int branchNumber;
+				Int32.TryParse(AsmTfsBranch, out branchNumber);
 				return false;
 			}
 		}
