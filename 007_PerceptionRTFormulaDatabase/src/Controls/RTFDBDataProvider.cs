@@ -65,7 +65,7 @@ namespace Perception.RTFormulaDatabase.Controls
 
 			if (Info.Info != null && ((int)Info.Info == 1))
 			{
-				var regex = new Regex(strQuery + ".*", RegexOptions.IgnoreCase);
+				var regex = new Regex("^" + Regex.Escape(strQuery) + ".*", RegexOptions.IgnoreCase);
 				foreach (var info in RTFunctionInfos.Instance)
 				{
 					if (regex.IsMatch(info.Name))
