@@ -18,7 +18,7 @@ namespace Perception.RTFormulaDatabase.Functions
         : IEnumerable<IRTFunctionInfo>
     {
         #region static
-        private static RTFunctionInfos g_Singleton;
+        private static volatile RTFunctionInfos g_Singleton;
         private static object g_lock = new object();
         #endregion static
 
@@ -232,8 +232,9 @@ namespace Perception.RTFormulaDatabase.Functions
                     {
                         if (g_Singleton == null)
                         {
-                            g_Singleton = new RTFunctionInfos();
-                            g_Singleton.Load();
+                            RTFunctionInfos instance = new RTFunctionInfos();
+                            instance.Load();
+                            g_Singleton = instance;
                         }
                     }
                 }
