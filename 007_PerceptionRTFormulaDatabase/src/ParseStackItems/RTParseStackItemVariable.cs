@@ -140,7 +140,8 @@ namespace Perception.RTFormulaDatabase.ParseStackItems
                     {
                         m_nVariableNode = m_Sources?.GenerateID() ?? -1;
                         result = MainFrame.RTFDBAddPhysicalInputNode(nFormulaId, m_nVariableNode, RecorderIdIn - 1, ChannelIdIn - 1, BitIdIn - 1);
-                        result = MainFrame.RTFDBAddAliasNode(nFormulaId, nNodeId, m_nVariableNode);
+                        if (result == CtrlRTFormulaDBResult.CTRL_RTFDB_RESULT_OK)
+                            result = MainFrame.RTFDBAddAliasNode(nFormulaId, nNodeId, m_nVariableNode);
                     }
                     else
                     {
