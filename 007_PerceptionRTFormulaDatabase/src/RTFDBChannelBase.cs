@@ -159,7 +159,7 @@ namespace Perception.RTFormulaDatabase
                 { 
                     if(count == 10)
                     { 
-                        count += System.Globalization.NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator.Length;
+                        count += System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator.Length;
                     }
                     break;
                 }
