@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Globalization;
 using Perception.ILO.Engine;
 using Perception.EngineCommon;
 using System.Drawing;
@@ -287,6 +288,7 @@ namespace Perception.RTFormulaDatabase
                         Owner.MainFrame.SetTextLine(nNewLineNumber, strStorageText);
                     }
                 }
+                m_LineNumber = nNewLineNumber;
             }
         }
         public int ChannelID
@@ -574,7 +576,7 @@ namespace Perception.RTFormulaDatabase
             {
                 return;
             }
-            m_strExpression = scalarValue.ToString();
+            m_strExpression = scalarValue.ToString(CultureInfo.InvariantCulture);
             StoreTextLineInMF();
 
             FireRTFormulaScalarValueChanged();
