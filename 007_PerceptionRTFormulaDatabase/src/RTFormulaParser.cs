@@ -178,6 +178,9 @@ namespace Perception.RTFormulaDatabase
                 node = xmlDoc.SelectSingleNode(XPATH_PREFIX + TAG_PUBLISH);
                 if (node != null) formula.PublishToFieldBus = XmlConvert.ToBoolean(node.InnerText);
 
+                node = xmlDoc.SelectSingleNode(XPATH_PREFIX + TAG_FIELDBUS_INDEX);
+                if (node != null) formula.FieldBusIndex = XmlConvert.ToInt32(node.InnerText);
+
                 node = xmlDoc.SelectSingleNode(XPATH_PREFIX + TAG_STORAGE_ENABLED);
                 if (node != null) formula.StorageEnabled = XmlConvert.ToBoolean(node.InnerText);
 
