@@ -7,6 +7,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows.Forms;
@@ -377,6 +378,7 @@ namespace Perception.RTFormulaDatabase
 				CtrlMainFrame mainframe = RTFormulasManager.Instance.GetMainframe(this);
 				if (null != mainframe)
 				{
+					mainframe.FieldBusSettingsChanged -= mainframe_FieldBusSettingsChanged;
 					mainframe.FieldBusSettingsChanged += mainframe_FieldBusSettingsChanged;
 					CtrlFieldBusConfigurationMode configMode = CtrlFieldBusConfigurationMode.cfbConfigModeMax;
 					Double MinimumLatency = 0.0;
@@ -406,11 +408,11 @@ namespace Perception.RTFormulaDatabase
 			}
 			m_SystemFormulas.Clear();
 			RTSystemConstant PiFormula = new RTSystemConstant(this, 1, 900);
-			PiFormula.Expression = Math.Acos(-1.0).ToString();
+			PiFormula.Expression = Math.Acos(-1.0).ToString(CultureInfo.InvariantCulture);
 			PiFormula.Name = "Pi";
 			m_SystemFormulas.Add(PiFormula);
 			RTSystemConstant eFormula = new RTSystemConstant(this, 1, 901);
-			eFormula.Expression = Math.Exp(1.0).ToString();
+			eFormula.Expression = Math.Exp(1.0).ToString(CultureInfo.InvariantCulture);
 			eFormula.Name = "e";
 			m_SystemFormulas.Add(eFormula);
 		}
@@ -1002,6 +1004,8 @@ namespace Perception.RTFormulaDatabase
 			{
 				UnhookFormulas();
 				UpdatePerformanceManager.EndDeferUpdates -= UpdatePerformanceManager_EndDeferUpdates;
+				if (null != m_AcquisitionState)
+					m_AcquisitionState.AcquisitionStateChanged -= new AcquisitionStateChangedDelegate(OnAcquisitionStateChanged);
 				if(null!=m_ProblemContainer)
 					m_ProblemContainer.RemoveProblem(this, ProblemType.Critical);
 				if (null != m_ProblemContainer)
