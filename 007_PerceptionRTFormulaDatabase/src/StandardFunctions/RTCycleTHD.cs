@@ -104,7 +104,7 @@ namespace Perception.RTFormulaDatabase.StandardFunctions
 
       if (operands == null)
       {
-        string error = String.Format(Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT, this.Name, 1, 0);
+        string error = String.Format(Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT, this.Name, this.MinimumParameterCount, 0);
         errorInfo = new ErrorInfo(ErrorStatus.Error, ErrorType.RTFDBParser, error);
       }
       else if (operands.Length < this.MinimumParameterCount)
