@@ -57,8 +57,12 @@ namespace Perception.RTFormulaDatabase.ParseStackItems
         }
         public override CtrlRTFormulaDBResult AddNodesToMainframe(bool topOfStack)
         {
-            m_LeftOperand.AddNodesToMainframe(false);
-            m_RightOperand.AddNodesToMainframe(false);
+            CtrlRTFormulaDBResult result = m_LeftOperand.AddNodesToMainframe(false);
+            if (result == CtrlRTFormulaDBResult.cwFault)
+                return result;
+            result = m_RightOperand.AddNodesToMainframe(false);
+            if (result == CtrlRTFormulaDBResult.cwFault)
+                return result;
             int nFormulaId = FormulaID;
             int nNodeId = NodeId;
             int nArgument1NodeId = m_LeftOperand.NodeId;

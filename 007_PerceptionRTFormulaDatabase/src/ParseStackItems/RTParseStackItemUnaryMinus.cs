@@ -41,7 +41,9 @@ namespace Perception.RTFormulaDatabase.ParseStackItems
         }
         public override CtrlRTFormulaDBResult AddNodesToMainframe(bool topOfStack)
         {
-            m_Operand.AddNodesToMainframe(false);
+            CtrlRTFormulaDBResult result = m_Operand.AddNodesToMainframe(false);
+            if (result == CtrlRTFormulaDBResult.cwFault)
+                return result;
             int nFormulaId = FormulaID;
             int nNodeId = NodeId;
             int nArgument1NodeId = m_Operand.NodeId;

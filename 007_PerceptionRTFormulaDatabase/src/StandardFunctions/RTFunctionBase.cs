@@ -49,7 +49,9 @@ namespace Perception.RTFormulaDatabase.StandardFunctions
 			{
 				if (ops != null)
 				{
-					ops.AddNodesToMainframe(false);
+					var opsResult = ops.AddNodesToMainframe(false);
+					if (opsResult == CtrlRTFormulaDBResult.cwFault)
+						return opsResult;
 					operList.Add(ops.NodeId);
 				}
 				else
