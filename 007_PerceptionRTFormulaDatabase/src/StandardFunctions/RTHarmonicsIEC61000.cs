@@ -88,7 +88,7 @@ namespace Perception.RTFormulaDatabase.StandardFunctions {
 
             if (operands == null) {
                 Debug.Assert(false);
-                var error = String.Format(Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT, Name, 1, 0);
+                var error = String.Format(Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT, Name, MinimumParameterCount, 0);
                 errorInfo = new ErrorInfo(ErrorStatus.Error, ErrorType.User, error);
             } else if (operands.Length < MinimumParameterCount) {
                 var error = String.Format(Resources.IDS_ERR_FUNCTION_WRONG_ARGUMENT_COUNT, Name, MinimumParameterCount, operands.Length);
