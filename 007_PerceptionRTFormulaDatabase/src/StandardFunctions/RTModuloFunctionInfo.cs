@@ -31,7 +31,7 @@ namespace Perception.RTFormulaDatabase.StandardFunctions
             get
             {
                 return new[] {
-                    RTFunctionInputParameterType.Scalar | RTFunctionInputParameterType.SyncSamples | RTFunctionInputParameterType.AsyncSamples,RTFunctionInputParameterType.Scalar | RTFunctionInputParameterType.AsyncSamples
+                    RTFunctionInputParameterType.Scalar | RTFunctionInputParameterType.SyncSamples | RTFunctionInputParameterType.AsyncSamples,RTFunctionInputParameterType.Scalar | RTFunctionInputParameterType.SyncSamples | RTFunctionInputParameterType.AsyncSamples
                };
             }
         }
