@@ -557,15 +557,18 @@ namespace Perception.RTFormulaDatabase.Synchronizer
         /// </summary>
         private IDataSrc GetDataSource()
         {
-            if (m_DataSource == null)
+            lock (this)
             {
-                if (m_Subscription != null)
+                if (m_DataSource == null)
                 {
-                    m_DataSource = m_Subscription.DataSource;
+                    if (m_Subscription != null)
+                    {
+                        m_DataSource = m_Subscription.DataSource;
+                    }
                 }
-            }
 
-            return m_DataSource;
+                return m_DataSource;
+            }
         }
 
         #endregion
