@@ -166,6 +166,7 @@ namespace Perception.RTFormulaDatabase.Synchronizer
 
             if (subscription == null) return;
 
+            bool removed = false;
             lock (m_Subscriptions)
             {
                 if (subscription.Release())
@@ -176,11 +177,19 @@ namespace Perception.RTFormulaDatabase.Synchronizer
                         {
                             m_Subscriptions.Remove(keyValue.Key);
                             m_ExcludedSubscriptions.Remove(keyValue.Key);
+                            removed = true;
                             // Leaving the loop at once is required, because continuing to
                             // enumerate the dictionary after Remove throws.
                             break;
                         }
                     }
+                }
+            }
+            if (removed)
+            {
+                lock (m_SourceTimes)
+                {
+                    m_SourceTimes.Remove(subscription);
                 }
             }
         }
@@ -334,7 +343,10 @@ namespace Perception.RTFormulaDatabase.Synchronizer
                 Utils.SnapToSample(addedSection.End, xstep));
             lock (m_SourceTimes)
             {
-                if (m_ExcludedSubscriptions.Contains(subscription.Name)) return;
+                lock (m_Subscriptions)
+                {
+                    if (m_ExcludedSubscriptions.Contains(subscription.Name)) return;
+                }
                 if (!m_SourceTimes.ContainsKey(sender))
                 {
                     m_SourceTimes[sender] = interval;
