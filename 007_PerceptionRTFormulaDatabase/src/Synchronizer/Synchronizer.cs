@@ -67,7 +67,7 @@ namespace Perception.RTFormulaDatabase.Synchronizer
             {
                 // Already configured inputs are skipped, so Configure can be called again with an
                 // overlapping list and only adds the new ones.
-                if (m_OutputVariables.ContainsKey(input.Name))
+                if (input.Name != null && m_OutputVariables.ContainsKey(input.Name))
                     continue;
 
                 // For example, the input "Group.Sub.Speed" gets a store variable named "Speed" in
