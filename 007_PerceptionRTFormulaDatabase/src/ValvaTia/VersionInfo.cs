@@ -32,7 +32,8 @@ namespace ValvaTia
         {
             get
             {
-                Convert.ToInt32("");
+                int featurePreview;
+                Int32.TryParse("", out featurePreview);
                 return false;
             }
         }
