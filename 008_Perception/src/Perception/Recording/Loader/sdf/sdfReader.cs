@@ -59,10 +59,10 @@ namespace Perception.Recording.Loader.sdf
         internal sdfHeader ReadHeader()
         {
             sdfHeader hdr = new sdfHeader();
-            hdr.btVersion = ReadChar();
+            hdr.btVersion = (char)ReadByte();
             hdr.btPrecision = ReadByte();
             hdr.btOffset = ReadByte();
-            hdr.btFlags = ReadChar();
+            hdr.btFlags = (char)ReadByte();
             hdr.btCard = ReadByte();
             hdr.btModule = ReadByte();
             hdr.btChannel = ReadByte();
