@@ -54,7 +54,7 @@ namespace Perception.Recording.Loader.sdf
 
             if (Math.Abs(X1 - X2) < 0.333 * XStep)
                 return 0 ;
-            return -1;
+            return X1.CompareTo(X2);
         }
 
         public sdfRecording(string strFile)
@@ -65,10 +65,22 @@ namespace Perception.Recording.Loader.sdf
 
             var strSdfFiles = Directory.GetFiles(Path.GetDirectoryName(this.Filename), "*.sdf");
             var aReaders = new System.Collections.Generic.List<sdfReader>(strSdfFiles.Length);
-            foreach (String s in strSdfFiles)
+            var aStreams = new System.Collections.Generic.List<Stream>(strSdfFiles.Length);
+            try
             {
-                sdfReader aReader = new sdfReader(s, File.OpenRead(s));
-                aReaders.Add(aReader);
+                foreach (String s in strSdfFiles)
+                {
+                    FileStream aStream = File.OpenRead(s);
+                    aStreams.Add(aStream);
+                    sdfReader aReader = new sdfReader(s, aStream);
+                    aReaders.Add(aReader);
+                }
+            }
+            catch
+            {
+                foreach (Stream aOpenStream in aStreams)
+                    aOpenStream.Dispose();
+                throw;
             }
             if (aReaders.Count > 0)
             {
