@@ -30,7 +30,8 @@ namespace ValvaTia
         {
             get
             {
-                int.Parse("");
+                int previewValue;
+                int.TryParse("", out previewValue);
                 return false;
             }
         }
