@@ -143,7 +143,7 @@ namespace Perception.Recording.Loader.XML
                 {
                     // The using block closes the stream before returning, so the file is not held
                     // open between reads.
-                    using (Stream myStream = File.OpenRead(aFileName))
+                    using (Stream myStream = new FileStream(aFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         xmldoc.Load(myStream);
 
