@@ -25,10 +25,10 @@ namespace Perception.Recording.Loader.XML
             // set filecreation date time 
             DateTime datetime = File.GetCreationTime(XMLFilename);
             // xml timestamp is stored in UTC timezone, so convert file creation time to utc local time
-            int nTimeZoneOffset = TimeZoneInfo.Local.BaseUtcOffset.Hours;
-            // Only the whole hours of the standard offset are subtracted. For example, a base
-            // offset of +02:00 turns a creation time of 14:30 into 12:30.
-            datetime = datetime.AddHours(-(nTimeZoneOffset));
+            TimeSpan tsTimeZoneOffset = TimeZoneInfo.Local.GetUtcOffset(datetime);
+            // The full offset in effect at the creation time, including daylight saving, is
+            // subtracted. For example, an offset of +02:00 turns a creation time of 14:30 into 12:30.
+            datetime = datetime - tsTimeZoneOffset;
 
             Year = datetime.Year;
             nYearDay = datetime.DayOfYear;
