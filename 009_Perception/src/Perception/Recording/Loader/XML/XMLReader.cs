@@ -115,11 +115,11 @@ namespace Perception.Recording.Loader.XML
                 return false;
             double[,] oData = m_oData as double[,];
             double[,] oNewData = oReadData as double[,];
-            int nChannels = oData.GetLength(1);
-            int nDatalines = oData.GetLength(0);
-
             int nNewChannels = oNewData.GetLength(1);
             int nNewDatalines = oNewData.GetLength(0);
+            int nChannels = oData == null ? nNewChannels : oData.GetLength(1);
+            int nDatalines = oData == null ? 0 : oData.GetLength(0);
+
             // first update the raw data: Problem we dont know how many lines have been written till the last xml defect...
             if (nNewDatalines != nDatalines)
             {
