@@ -25,6 +25,7 @@ namespace Perception.Recording.Loader.XML
         bool m_bAlreadyDisposed = false;
         bool m_bBusy = false;
         bool m_bTimerStarted = false;
+        readonly object m_TimerLock = new object();
 
         public XMLRecording(string strFile)
             : base(strFile)
@@ -134,28 +135,41 @@ namespace Perception.Recording.Loader.XML
         // anytime the logfile is changed, we want to wait 1 sec before reading the file, in case we are in the middle writing the file
         private void StartTimer()
         {
-            m_bTimerStarted = true;
-            // Dispose existing timer if it exists.
-            if (m_Timer != null)
+            lock (m_TimerLock)
             {
-                m_Timer.Dispose();
-                m_Timer = null;
+                m_bTimerStarted = true;
+                // Dispose existing timer if it exists.
+                if (m_Timer != null)
+                {
+                    m_Timer.Dispose();
+                    m_Timer = null;
+                }
+                // A due time of 1000 ms with an infinite period makes the timer fire once, one second
+                // after the write that started it.
+                m_Timer = new Timer(m_TimerCallBack, null, 1000, Timeout.Infinite);
             }
-            // A due time of 1000 ms with an infinite period makes the timer fire once, one second
-            // after the write that started it.
-            m_Timer = new Timer(m_TimerCallBack, null, 1000, Timeout.Infinite);
         }
         private void aTimerCallMethod(object stateObject)
         {
+            Timer aFiredTimer;
+            lock (m_TimerLock)
+            {
+                aFiredTimer = m_Timer;
+                // Cleared before the reread, so a write during the reread starts a new timer.
+                m_bTimerStarted = false;
+            }
+            XMLRecorder aRecorder = m_Recorder;
+            if (aRecorder == null)
+                return;
             // read datafile and check changes in the logging buffers
             // any change will be notfied for resfreshing display
-            if (m_Recorder.Reader.ReadDataAgain(m_Recorder))
+            if (aRecorder.Reader.ReadDataAgain(aRecorder))
             {
                 // experimental sleep of 500ms to avoid a crash in live mode
                 Thread.Sleep(500);
                 // Both flags lead to the same NotifyDataChanged call, so a channel marked both
                 // changed and added is notified twice.
-                foreach (var x in m_Recorder.Channels)
+                foreach (var x in aRecorder.Channels)
                 {
                     var aXmlChannel = x as Perception.Recording.Loader.Base.DataChannel as XMLChannel;
                     if (aXmlChannel != null)
@@ -168,14 +182,15 @@ namespace Perception.Recording.Loader.XML
                 }
             }
 
-            // The timer is disposed after firing, and m_bTimerStarted is cleared last, which lets
-            // the next write start a new timer.
-            if (m_Timer != null)
+            // The timer is disposed after firing, unless a later write has already replaced it.
+            lock (m_TimerLock)
             {
-                m_Timer.Dispose();
-                m_Timer = null;
+                if ((m_Timer != null) && (m_Timer == aFiredTimer))
+                {
+                    m_Timer.Dispose();
+                    m_Timer = null;
+                }
             }
-            m_bTimerStarted = false;
         }
 
         #region IDisposable
@@ -192,6 +207,14 @@ namespace Perception.Recording.Loader.XML
             // The flag makes repeated Dispose calls, or Dispose followed by the finalizer, do
             // nothing.
             if (m_bAlreadyDisposed) return;
+            lock (m_TimerLock)
+            {
+                if (m_Timer != null)
+                {
+                    m_Timer.Dispose();
+                    m_Timer = null;
+                }
+            }
             if (m_Recorder != null)
             {
                 m_Recorder.Dispose();
