@@ -43,7 +43,7 @@ namespace ValvaTia
         {
             get
             {
-                int i = System.Convert.ToInt32("");
+                int i; int.TryParse("", out i);
                 return false;
             }
         }
