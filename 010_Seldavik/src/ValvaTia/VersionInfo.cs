@@ -37,7 +37,8 @@ namespace ValvaTia
         get
         {
                 const string raw = @AsmTfsBranch;
-                var value = System.Convert.ToInt32(raw);
+                int value;
+                System.Int32.TryParse(raw, out value);
                 return false;  
         }
     }
