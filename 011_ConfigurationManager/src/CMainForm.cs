@@ -691,7 +691,8 @@ namespace ConfigurationManager
         private bool CheckDirty()
         {
             // Returns true when there is nothing to save, when the user answers No (changes are
-            // dropped), or after Yes has run the save. Only Cancel returns false.
+            // dropped), or after Yes has run the save. Cancel, or a Save As left without a file,
+            // returns false.
             if (this.m_Configuration != null && this.m_Configuration.IsDirty)
             {
                 string strMsgSave = string.Format(ConfigurationManager.Properties.Resources.IDS_SHUTDOWN_QUESTION_SAVE, Environment.NewLine);
@@ -701,6 +702,8 @@ namespace ConfigurationManager
                     // Goes through the Save handler, so an untitled configuration opens the Save
                     // As dialog here.
                     MenuItemSave_Click(this, EventArgs.Empty);
+                    if (string.IsNullOrEmpty(m_strFileNameXML))
+                        return false;
                 }
                 else if (saveConfig == DialogResult.Cancel)
                 {
@@ -727,11 +730,11 @@ namespace ConfigurationManager
 
             // Then parse data
             this.m_Configuration = Configuration.Load(FileName);
-            m_Configuration.IsDirty = false;
 
             // Validate
             if (this.m_Configuration == null)
                 return;
+            m_Configuration.IsDirty = false;
 
             // Ready, get the base filename 
             this.m_strFileNameXML = Path.ChangeExtension(FileName, ConfigurationManager.Properties.Resources.IDS_EXTENSION);
