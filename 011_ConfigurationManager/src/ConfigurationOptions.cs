@@ -44,10 +44,10 @@ namespace ConfigurationManager
 
     public class ConfigurationOptions
     {
-        private List<RecorderOptions> m_RecorderOptions;
-        private List<MainframeOptions> m_MainframeOptions;
-        private List<InterfaceOptions> m_InterfaceOptions;
-        private List<InterfaceOptions> m_InterfaceOptions2;
+        private List<RecorderOptions> m_RecorderOptions = new List<RecorderOptions>();
+        private List<MainframeOptions> m_MainframeOptions = new List<MainframeOptions>();
+        private List<InterfaceOptions> m_InterfaceOptions = new List<InterfaceOptions>();
+        private List<InterfaceOptions> m_InterfaceOptions2 = new List<InterfaceOptions>();
 
         [XmlArray(ElementName = "Modules")]
         [XmlArrayItem(typeof(RecorderOptions), ElementName = "Module")]
