@@ -15,6 +15,7 @@ namespace ConfigurationManager
 		private System.Windows.Forms.WebBrowser webBrowser;
 		private CheckBox chkDontShow;
 		private System.ComponentModel.IContainer components = null;
+		private string helpFileName;
 
 		public HelpDialog(bool ShowCheck)
 		{
@@ -34,6 +35,7 @@ namespace ConfigurationManager
 			this.Text = string.Format(ConfigurationManager.Properties.Resources.IDS_HELP_CAPTION, Application.ProductName);
 
 			string tempName = System.IO.Path.GetTempFileName();
+			System.IO.File.Delete(tempName);
 			System.IO.FileStream fs;
 
 			// The .mht extension lets the browser recognize the content. CreateNew throws if a
@@ -43,6 +45,7 @@ namespace ConfigurationManager
 			fs = new System.IO.FileStream(tempName, System.IO.FileMode.CreateNew);
 			fs.Write(ConfigurationManager.Properties.Resources.Genesis_configuration_manager_introduction, 0, ConfigurationManager.Properties.Resources.Genesis_configuration_manager_introduction.Length);
 			fs.Close();
+			helpFileName = tempName;
 
 			webBrowser.Navigate(tempName);
 		}
@@ -64,6 +67,17 @@ namespace ConfigurationManager
 				components.Dispose();
 			}
 			base.Dispose(disposing);
+			if (helpFileName != null)
+			{
+				try
+				{
+					System.IO.File.Delete(helpFileName);
+					helpFileName = null;
+				}
+				catch (System.IO.IOException)
+				{
+				}
+			}
 		}
 
 		#region Windows Form Designer generated code
