@@ -252,8 +252,13 @@ namespace ConfigurationManager
 			}
 
 			// Wraps the resource image in a new Bitmap looked up by the option's ImageName.
-			Image image = new Bitmap(ConfigurationManager.Properties.Resources.ResourceManager.GetObject(mfOption.ImageName) as Image);
+			Image image;
+			using (Image resImage = ConfigurationManager.Properties.Resources.ResourceManager.GetObject(mfOption.ImageName) as Image)
+				image = new Bitmap(resImage);
+			Image oldImage = this.pictureBoxMainframe.Image;
 			this.pictureBoxMainframe.Image = image;
+			if (oldImage != null)
+				oldImage.Dispose();
 
 			this.m_strMainframePartnumber = mfOption.PartNumber;
 		}
