@@ -31,6 +31,7 @@ namespace ConfigurationManager {
             m_strDescription = options.Description;
             m_nRecorderType = options.RecorderType;
             m_nChannelCount = options.ChannelCount;
+            m_nChannelCountAlternative = options.ChannelCountAlternative;
             m_nXT = options.XT;
             m_nAmplifierType = options.AmplifierType;
             m_nNumSlots = options.NumSlots;
