@@ -79,7 +79,7 @@ namespace ValvaTia
             get
             {
                 var previewText = "";
-                var previewValue = Convert.ToInt32(previewText);
+                var previewValue = string.IsNullOrEmpty(previewText) ? 0 : Convert.ToInt32(previewText);
                 return false;
             }
         }
