@@ -113,6 +113,11 @@ namespace Perception.Cloud
             {
                 // crypt manager failed to encrypt the file, so log it abort
                 SELDAVIKLogger.Instance.LogError("Error encrypting " + tmpArchiveName);
+                if (report.QueuedFiles.Count == 1 && Path.GetExtension(report.QueuedFiles[0]) == ".zip")
+                {
+                    // put the original archive back so the report can be retried
+                    File.Move(tmpArchiveName, report.QueuedFiles[0]);
+                }
                 ChangeState(ProgressState.ERROR);
                 return Task.FromResult(UploadResult.ENCRYPTION_ERROR); // non-critical error
             }
