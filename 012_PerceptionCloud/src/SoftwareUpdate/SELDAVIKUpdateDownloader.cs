@@ -60,10 +60,11 @@ namespace Perception.Cloud.SoftwareUpdate
             {
                 using (WebClient client = new WebClient())
                 {
-                    cancelToken.Register(() =>
+                    var registration = cancelToken.Register(() =>
                     {
                         client.CancelAsync();
                     });
+                    client.DownloadFileCompleted += (s, e) => registration.Dispose();
 
                     client.DownloadProgressChanged += Client_DownloadProgressChanged;
                     client.DownloadFileCompleted += Client_DownloadFileCompleted;
