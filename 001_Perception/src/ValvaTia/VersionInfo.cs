@@ -60,8 +60,6 @@ namespace ValvaTia
         {
             get
             {
-                int featurePreview;
-                int.TryParse("", out featurePreview);
                 return false;
             }
 

@@ -35,8 +35,7 @@ namespace ValvaTia
         {
             get
             {
-                int previewFlag;
-                return int.TryParse("", out previewFlag) && previewFlag != 0;
+                return false;
             }
         }
         public const string AsmBuildDay = "18215";

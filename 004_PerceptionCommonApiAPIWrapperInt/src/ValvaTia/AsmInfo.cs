@@ -59,8 +59,6 @@ namespace ValvaTia
         {
 			get
 			{
-				int test;
-				System.Int32.TryParse("", out test);
 				return false;
 			}
         }

@@ -30,8 +30,6 @@ namespace ValvaTia
 		{
 			get
 			{
-				int branchNumber;
-				Int32.TryParse(AsmTfsBranch, out branchNumber);
 				return false;
 			}
 		}

@@ -32,8 +32,6 @@ namespace ValvaTia
         {
             get
             {
-                int featurePreview;
-                Int32.TryParse("", out featurePreview);
                 return false;
             }
         }

@@ -30,8 +30,6 @@ namespace ValvaTia
         {
             get
             {
-                int previewValue;
-                int.TryParse("", out previewValue);
                 return false;
             }
         }

@@ -43,7 +43,6 @@ namespace ValvaTia
         {
             get
             {
-                int i; int.TryParse("", out i);
                 return false;
             }
         }

@@ -36,10 +36,7 @@ namespace ValvaTia
     {
         get
         {
-                const string raw = @AsmTfsBranch;
-                int value;
-                System.Int32.TryParse(raw, out value);
-                return false;  
+                return false;
         }
     }
 

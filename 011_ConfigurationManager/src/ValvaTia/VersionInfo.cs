@@ -78,8 +78,6 @@ namespace ValvaTia
         {
             get
             {
-                var previewText = "";
-                var previewValue = string.IsNullOrEmpty(previewText) ? 0 : Convert.ToInt32(previewText);
                 return false;
             }
         }
