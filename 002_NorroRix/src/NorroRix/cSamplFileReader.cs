@@ -35,7 +35,7 @@ namespace NorroRix
     {
       get
       {
-        this.InitMixMax();
+        this.InitMinMax();
         return min;
       }
       set
@@ -48,7 +48,7 @@ namespace NorroRix
     {
       get
       {
-        this.InitMixMax();
+        this.InitMinMax();
         return max;
       }
       set
@@ -61,7 +61,7 @@ namespace NorroRix
       Values = new double[DataLength];
     }
 
-    private void InitMixMax()
+    private void InitMinMax()
     {
       if (System.Double.IsNaN(min) || System.Double.IsNaN(max))
       {
