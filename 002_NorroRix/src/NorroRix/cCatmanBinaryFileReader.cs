@@ -846,16 +846,8 @@ namespace NorroRix
                 // check parameters NoOfValues and FirstValueIndex
                 if (NoOfValues < 1)
                 {
-                    if (this._channelHeaderInfos[currChannelArrayIndex].HeaderData.ExtendedChannelHeader.ExportFormat == (int)enumCatmanBinaryExportFormat.INTEGER_2_BYTE)
-                    {
-                        // read to the end of data block
-                        dataBlockSize = this._channelHeaderInfos[currChannelArrayIndex].DataBlockInfo.ChannelDataBlockSize - startSkipPosition;
-                    }
-                    else
-                    {
-                        // read to the end of data block
-                        dataBlockSize = this._channelHeaderInfos[currChannelArrayIndex].DataBlockInfo.ChannelDataBlockSize - startSkipPosition;
-                    }
+                    // read to the end of data block
+                    dataBlockSize = this._channelHeaderInfos[currChannelArrayIndex].DataBlockInfo.ChannelDataBlockSize - startSkipPosition;
                     // set result array size
                     readData = new cWaveFormData(dataBlockSize / this._channelHeaderInfos[currChannelArrayIndex].DataBlockInfo.ChannelDataTypeByteLength);
                 }

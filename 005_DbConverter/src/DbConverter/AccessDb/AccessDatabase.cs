@@ -216,7 +216,6 @@ namespace DbConverter.AccessDb
 
            
            
-            conn.Close(); 
              
         }
 
