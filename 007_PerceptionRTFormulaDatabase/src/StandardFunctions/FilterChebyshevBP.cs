@@ -74,7 +74,9 @@ namespace Perception.RTFormulaDatabase.StandardFunctions
             out ErrorInfo errorInfo)
         {
 
-            errorInfo = null;
+            errorInfo = InputParameterHelper.CheckFixedArguments(this, Name, operands);
+            if (errorInfo != null)
+                return null;
             return new RTFilterChebyshevBP(mf, channel, operands, this);
 
         }
