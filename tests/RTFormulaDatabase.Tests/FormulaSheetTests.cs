@@ -149,6 +149,8 @@ namespace RTFormulaDatabase.Tests
 				{ "add(Ch1)", "Function 'Add' expects 2 argument(s); 1 supplied." },
 				{ "add(Ch1; 1; 2)", "Function 'Add' expects at most 2 argument(s); 3 supplied." },
 				{ "add()", "Function 'Add' expects 2 argument(s); 0 supplied." },
+				{ "FilterChebyshevBP(Ch1; 6; 49; 51; 3)", "Function 'FilterChebyshevBP' expects at most 4 argument(s); 5 supplied." },
+				{ "FilterBesselBP(Ch1; 6; 49; 51; 3)", "Function 'FilterBesselBP' expects at most 4 argument(s); 5 supplied." },
 			};
 			int line = 1;
 			foreach (var entry in cases)

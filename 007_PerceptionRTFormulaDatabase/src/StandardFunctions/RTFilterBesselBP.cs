@@ -67,7 +67,9 @@ namespace Perception.RTFormulaDatabase.StandardFunctions
             RTParseStackItem[] operands,
             out ErrorInfo errorInfo)
         {
-            errorInfo = null;
+            errorInfo = InputParameterHelper.CheckFixedArguments(this, Name, operands);
+            if (errorInfo != null)
+                return null;
             return new RTFilterBesselBP(mf, channel, operands, this);
         }
 
