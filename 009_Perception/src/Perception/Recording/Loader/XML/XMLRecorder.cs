@@ -99,9 +99,9 @@ namespace Perception.Recording.Loader.XML
 
         }
         /// <summary>
-        /// A single lock object is shared by all channels of this recorder.
+        /// A single lock object is shared by all channels of this recorder and by the reread.
         /// </summary>
-        object m_MyLock = new object();
+        internal object m_MyLock = new object();
 
 
         #region IDisposable
