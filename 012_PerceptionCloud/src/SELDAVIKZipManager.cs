@@ -92,7 +92,7 @@ namespace Perception.Cloud
 
             foreach (FileInfo fileInfo in fileInfos)
             {
-                string filepath = Path.GetFileName(directory) + "/" + fileInfo.Name;
+                string filepath = dir.Name + "/" + fileInfo.Name;
 
                 if (!String.IsNullOrEmpty(topdir))
                 {
@@ -104,7 +104,7 @@ namespace Perception.Cloud
 
             if (recursive)
             {
-                string topdir2 = topdir + Path.GetFileName(directory) + "/";
+                string topdir2 = topdir + dir.Name + "/";
 
                 foreach (DirectoryInfo dirInfo in dirInfos)
                 {
@@ -145,6 +145,7 @@ namespace Perception.Cloud
             catch (Exception e)
             {
                 SELDAVIKLogger.Instance.LogError($"Error adding file '{filePath}' to archive: {e.Message}");
+                throw;
             }
             finally
             {

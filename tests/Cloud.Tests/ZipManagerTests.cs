@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -23,7 +24,7 @@ namespace Cloud.Tests
 				SELDAVIKZipManager zip = new SELDAVIKZipManager();
 				zip.ProgressChanged += (s, p) => progress.Add(p);
 
-				Assert.True(zip.CompressFiles(new List<string> { file, Path.Combine(scratch.Folder, "in/logs.v2") }, archive));
+				Assert.True(zip.CompressFiles(new List<string> { file, Path.Combine(scratch.Folder, "in/logs.v2/") }, archive));
 
 				using (ZipArchive read = ZipFile.OpenRead(archive))
 					Assert.Equal(new[] { "logs.v2/a.log", "logs.v2/sub/b.log", "logs.v2/sub/deep/c.log", "run.cfg" }, read.Entries.Select(e => e.FullName).OrderBy(n => n));
@@ -49,6 +50,11 @@ namespace Cloud.Tests
 				Assert.False(zip.DecompressArchive(archive, Path.Combine(scratch.Folder, "out")));
 				Assert.Equal("old", File.ReadAllText(Path.Combine(scratch.Folder, "out/a.txt")));
 				Assert.False(zip.DecompressArchive(Path.Combine(scratch.Folder, "missing.zip"), Path.Combine(scratch.Folder, "out2")));
+
+				// A folder holding a file that is gone when it is read: a link to a removed file.
+				string folder = Directory.CreateDirectory(Path.Combine(scratch.Folder, "in/broken")).FullName;
+				Process.Start("ln", "-s " + Path.Combine(scratch.Folder, "removed.txt") + " " + Path.Combine(folder, "removed.txt")).WaitForExit();
+				Assert.False(zip.CompressFiles(new List<string> { folder }, archive));
 			}
 		}
 	}
