@@ -60,6 +60,12 @@ namespace Recording.Tests
 			Assert.Equal((DataSourceSelect.SWEEPRECORDED, 0.0, 0.001, 4), (sweep.Source, sweep.X0, sweep.XStep, sweep.SampleCount));
 			Assert.Equal(new[] { -1.0, 0, 1, 2 }, Values(channels[0], 10));
 			Assert.Equal(new[] { 25.0, 26, 27, 28 }, Values(channels[1], 4));
+
+			// A time stamp with the afternoon marker (as the default encoding shows it) is afternoon.
+			TestFiles.SdfAt(PathOf("pm.sdf"), "2024/03/05 \u00BF\u00C0\u00C8\u00C4 3:20:30", "Force", "kN", 1, 0, 1);
+			new sdfRecordingLoader().LoadRecording(PathOf("pm.sdf")).GetUTCTime(out year, out day, out timeOfDay);
+			utc = TimeZoneInfo.ConvertTimeToUtc(new DateTime(2024, 3, 5, 15, 20, 30));
+			Assert.Equal((utc.Year, utc.DayOfYear, utc.TimeOfDay.TotalSeconds), (year, day, timeOfDay));
 		}
 
 		[Fact]

@@ -18,6 +18,12 @@ namespace Recording.Tests
 		// 328-byte header (fixed fields, then 256 bytes of text lines), then 16-bit samples.
 		public static void Sdf(string path, string name, string unit, double gain, double offset, params ushort[] samples)
 		{
+			SdfAt(path, "2024-03-05 10:20:30", name, unit, gain, offset, samples);
+		}
+
+		// The text lines in the machine's default encoding, as the reader decodes them.
+		public static void SdfAt(string path, string time, string name, string unit, double gain, double offset, params ushort[] samples)
+		{
 			var w = new BinaryWriter(File.Create(path));
 			w.Write(new byte[] { (byte)'1', 16, 0, 0, 1, 1, 1, 0 });
 			w.Write(new byte[8]);
@@ -30,9 +36,9 @@ namespace Recording.Tests
 			w.Write(0.0);
 			w.Write(0u);
 			w.Write(0u);
-			string text = "generated\n2024-03-05 10:20:30\nProject\tTest rig\nID\t1\nChannel\t" + name + "\nRange\t10 V\nTime\tAmplitude\ns\t" + unit + "\n";
+			string text = "generated\n" + time + "\nProject\tTest rig\nID\t1\nChannel\t" + name + "\nRange\t10 V\nTime\tAmplitude\ns\t" + unit + "\n";
 			byte[] bytes = new byte[256];
-			Encoding.ASCII.GetBytes(text, 0, text.Length, bytes, 0);
+			Encoding.Default.GetBytes(text, 0, text.Length, bytes, 0);
 			w.Write(bytes);
 			foreach (ushort s in samples)
 				w.Write(s);

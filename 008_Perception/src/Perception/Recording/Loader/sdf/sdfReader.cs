@@ -247,7 +247,7 @@ namespace Perception.Recording.Loader.sdf
                 }
                 if (ParseTimeStamp(str, out aDateTime))
                 {
-                    hdr.Time = aDateTime;
+                    hdr.Time = aDateTime.Hour < 12 ? aDateTime.AddHours(12) : aDateTime;
                 }
             }
             else if (ParseTimeStamp(str, out aDateTime))
