@@ -10,8 +10,7 @@ namespace DbConverter
         [STAThread]
         static void Main(string[] args)
         {
-            String parameters = args[0] + " " + args[1] + " " + args[2] + " "
-                          + args[3] + " " + args[4] + " " + args[5];
+            String parameters = String.Join(" ", args);
             int startindex = -1;
             int stopindex = -1;
             String[] splitargs = new String[6];
