@@ -68,7 +68,7 @@ namespace DbConverter.Tests
             Sql(main, groups + @"CREATE TABLE [SenPara] (TID NVARCHAR (32) NOT NULL PRIMARY KEY, GroupIndex BIGINT, Description NVARCHAR (100));
                 INSERT INTO Groups VALUES (1000, 'Rig', 0), (1001, 'Wing', 1000); INSERT INTO SenPara VALUES ('T1', 1001, 'Strain A');");
             Sql(probes, groups + @"CREATE TABLE [SenPara] (TID NVARCHAR (32) NOT NULL PRIMARY KEY, GroupIndex BIGINT, Description NVARCHAR (100), Serial NVARCHAR (20));
-                INSERT INTO Groups VALUES (2, 'Probe set', 1), (1, 'Probes', 0); INSERT INTO SenPara VALUES ('P1', 1, 'Probe 1', 'SN-1'), ('P2', 2, 'Probe 2', 'SN-2');");
+                INSERT INTO Groups VALUES (2, 'Probe set', 1), (1, 'Probes', 0); INSERT INTO SenPara VALUES ('P1', 1, 'Probe 1', 'SN-1'), ('P2', 2, 'Probe 2', 'SN-2'), ('T1', 2, 'Probe T1', 'SN-3');");
 
             // A blank first value selects the merge.
             string pipe = Run("MergingFinished", "", main, Provider, log, "true", probes);
@@ -85,6 +85,8 @@ namespace DbConverter.Tests
         public void MissingAccessDatabaseEndsInErrorLines()
         {
             string log = PathOf("conv.txt");
+            // Fewer than six values leave the converter idle.
+            typeof(convert.StartConvert).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "val1=" + PathOf("missing.mdb") } });
 
             string pipe = Run("ConversionFinished", PathOf("missing.mdb"), PathOf("out.sdf"), Provider, log, "false", "");
 

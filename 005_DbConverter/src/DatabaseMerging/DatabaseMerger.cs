@@ -90,8 +90,9 @@ namespace DatabaseMerging
                 {
                     if (sensorRow["GroupIndex"].Equals(groupsRow["GroupIndex"]))
                     {
-                        InsertRow(sensorRow, m_DatabaseMain);
-                        UpdateGroupIndex(sensorRow, rowIndex, m_DatabaseMain);
+                        // A sensor that could not be inserted leaves the receiving sensor with its TID alone.
+                        if (InsertRow(sensorRow, m_DatabaseMain) == 0)
+                            UpdateGroupIndex(sensorRow, rowIndex, m_DatabaseMain);
                     }
                 }
             }
@@ -262,10 +263,8 @@ namespace DatabaseMerging
         /// <returns>SqlCeConnection</returns>
         private SqlCeConnection getSQLConnection(string database)
         {
-            // Load, insert and update all connect through this "|DataDirectory|"-prefixed string,
-            // while MergeNonExistingColumnsInTable builds its own "Data Source=" string from the
-            // bare path.
-            SqlCeConnection conn = new SqlCeConnection("Data Source=|DataDirectory|" + database);
+            // Load, insert and update connect with the path as given, as MergeNonExistingColumnsInTable does.
+            SqlCeConnection conn = new SqlCeConnection("Data Source=" + database);
             return conn;
         }
 
@@ -291,7 +290,7 @@ namespace DatabaseMerging
         private int InsertRow(DataRow row, string database)
         {
             bool trapError              = false;
-            // Stays -1 for SenPara rows; only Groups inserts read back the new identity.
+            // Groups inserts read back the new identity; other rows give 0 once inserted, else -1.
             int GroupIndex              = -1;
 
             string tablename            = row.Table.TableName;
@@ -345,6 +344,8 @@ namespace DatabaseMerging
                 // afterwards.
                 GroupIndex = GetIdentity(connection, database);
             }
+            else if (!trapError)
+                GroupIndex = 0;
 
             // The update names a group by its Name column or a sensor by its Description column;
             // this table test ignores case.

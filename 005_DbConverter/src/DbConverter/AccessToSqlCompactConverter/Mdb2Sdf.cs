@@ -73,7 +73,7 @@ namespace DbConverter.AccessToSqlCompactConverter
         public override void SetConvertToConnectionString(String path) 
         {
             m_Path = path;
-            compactdb.SetConnectionString("Data Source=|DataDirectory|" + path);
+            compactdb.SetConnectionString("Data Source=" + path);
         }
     }
 }
