@@ -85,8 +85,9 @@ namespace DbConverter.Tests
         public void MissingAccessDatabaseEndsInErrorLines()
         {
             string log = PathOf("conv.txt");
-            // Fewer than six values leave the converter idle.
+            // Fewer than six values, or six with a path split at its space, leave the converter idle.
             typeof(convert.StartConvert).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "val1=" + PathOf("missing.mdb") } });
+            typeof(convert.StartConvert).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "val1=" + PathOf("my"), "data.mdb", "val2=", "val3=", "val4=", "val5=false", "val6=" } });
 
             string pipe = Run("ConversionFinished", PathOf("missing.mdb"), PathOf("out.sdf"), Provider, log, "false", "");
 

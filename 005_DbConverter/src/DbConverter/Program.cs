@@ -14,7 +14,7 @@ namespace DbConverter
             int startindex = -1;
             int stopindex = -1;
             String[] splitargs = new String[6];
-            for (int i = 0; i < args.Length; i++)
+            for (int i = 0; i < args.Length && i < splitargs.Length; i++)
             {
                 startindex = parameters.IndexOf("=", startindex + 1);
                 stopindex = parameters.IndexOf("val", startindex + 1);
