@@ -16,7 +16,7 @@ using DbConverter.AccessDb;
 namespace DbConverter.Tests
 {
     /// <summary>
-    /// Runs the converter's Main as its caller does (six valN= values), holding the server end of its pipe. The
+    /// Runs the converter's Main as its caller does (six valN= values on one command line, split at spaces), holding the server end of its pipe. The
     /// databases are SQLite files, which the SQL Compact and Access stand-ins open.
     /// </summary>
     public class DbConverterTests : IDisposable
@@ -85,14 +85,14 @@ namespace DbConverter.Tests
         public void MissingAccessDatabaseEndsInErrorLines()
         {
             string log = PathOf("conv.txt");
-            // Fewer than six values, or six with a path split at its space, leave the converter idle.
+            // Fewer than six values leave the converter idle.
             typeof(convert.StartConvert).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "val1=" + PathOf("missing.mdb") } });
-            typeof(convert.StartConvert).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "val1=" + PathOf("my"), "data.mdb", "val2=", "val3=", "val4=", "val5=false", "val6=" } });
 
-            string pipe = Run("ConversionFinished", PathOf("missing.mdb"), PathOf("out.sdf"), Provider, log, "false", "");
+            // The path's space splits it over two arguments.
+            string pipe = Run("ConversionFinished", PathOf("missing data.mdb"), PathOf("out.sdf"), Provider, log, "false", "");
 
             Assert.Contains("Error receiving schema from:", pipe);
-            Assert.Contains("missing.mdb", pipe);
+            Assert.Contains("missing data.mdb", pipe);
             Assert.DoesNotContain("Table created", pipe);
             Assert.Contains("Error receiving schema from:", WaitForLog(log, "ConversionFinished"));
         }
@@ -137,7 +137,7 @@ namespace DbConverter.Tests
             using (NamedPipeServerStream server = new NamedPipeServerStream("AccessToSql_Pipe", PipeDirection.InOut))
             {
                 Task connected = server.WaitForConnectionAsync();
-                string[] args = values.Select((value, i) => "val" + (i + 1) + "=" + value).ToArray();
+                string[] args = string.Join(" ", values.Select((value, i) => "val" + (i + 1) + "=" + value)).Split(' ');
                 typeof(convert.StartConvert).Assembly.EntryPoint.Invoke(null, new object[] { args });
                 Assert.True(connected.Wait(5000), "the converter did not connect to the pipe");
 
