@@ -82,7 +82,7 @@ namespace DbConverter.Tests
         }
 
         [Fact]
-        public void MissingAccessDatabaseEndsInErrorLines()
+        public void MissingDatabasesEndInErrorLines()
         {
             string log = PathOf("conv.txt");
             // Fewer than six values leave the converter idle.
@@ -95,6 +95,11 @@ namespace DbConverter.Tests
             Assert.Contains("missing data.mdb", pipe);
             Assert.DoesNotContain("Table created", pipe);
             Assert.Contains("Error receiving schema from:", WaitForLog(log, "ConversionFinished"));
+
+            log = PathOf("merge.txt");
+            pipe = Run("MergingFinished", "", PathOf("main.sdf"), Provider, log, "true", PathOf("missing.sdf"));
+            Assert.Contains(" Merge error :", pipe);
+            Assert.Contains(" Merge error :", WaitForLog(log, "MergingFinished"));
         }
 
         [Fact]

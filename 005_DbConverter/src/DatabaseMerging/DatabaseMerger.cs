@@ -60,7 +60,12 @@ namespace DatabaseMerging
             // All later lookups and ParentIndex rewrites work on this DataSet, not on the file.
             d = LoadDatabase(m_MergeDatabase);
             if (d.Tables["Groups"] == null || d.Tables["SenPara"] == null)
+            {
+                // The caller still gets its finished message, which also writes the log.
+                if (MergeFinished != null)
+                    MergeFinished(this, " Merging has finished ");
                 return;
+            }
 
             // Columns must exist in the receiving copy before any row is inserted, because
             // InsertRow names every column of the giving table.
