@@ -27,7 +27,7 @@ namespace Perception.Example
 			string publicKey = keyFile == null ? runKey.ToXmlString(false) : File.ReadAllText(keyFile);
 			using (CloudStorageHost.Start(endpoint))
 			{
-				SELDAVIKReport report = new SELDAVIKReport { EndpointURI = endpoint, QueuedFiles = args.Select(a => Path.GetFullPath(a).TrimEnd(Path.DirectorySeparatorChar)).ToList() };
+				SELDAVIKReport report = new SELDAVIKReport { EndpointURI = endpoint, QueuedFiles = args.Select(a => Path.GetFullPath(a)).ToList() };
 				report.Metadata["Machine"] = Environment.MachineName;
 				report.Metadata["Files"] = string.Join(";", args);
 				SELDAVIKReportUploader uploader = new SELDAVIKReportUploader(new SELDAVIKZipManager(), new SELDAVIKAesCryptoManager(publicKey), new SELDAVIKHttpCloudManager(endpoint));
