@@ -98,10 +98,19 @@ namespace Perception.Recording.Loader.XML
             }
 
         }
+
+        /// <summary>
+        /// Rereads the live file under the same lock, so it can't change the data during a Waveform read.
+        /// </summary>
+        internal bool ReadDataAgain()
+        {
+            lock (m_MyLock)
+                return m_Reader.ReadDataAgain(this);
+        }
         /// <summary>
         /// A single lock object is shared by all channels of this recorder and by the reread.
         /// </summary>
-        internal object m_MyLock = new object();
+        object m_MyLock = new object();
 
 
         #region IDisposable

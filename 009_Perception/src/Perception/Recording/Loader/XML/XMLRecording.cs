@@ -163,10 +163,7 @@ namespace Perception.Recording.Loader.XML
                 return;
             // read datafile and check changes in the logging buffers
             // any change will be notfied for resfreshing display
-            bool bChanged;
-            lock (aRecorder.m_MyLock)
-                bChanged = aRecorder.Reader.ReadDataAgain(aRecorder);
-            if (bChanged)
+            if (aRecorder.ReadDataAgain())
             {
                 // experimental sleep of 500ms to avoid a crash in live mode
                 Thread.Sleep(500);
